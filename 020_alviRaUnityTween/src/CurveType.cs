@@ -1,0 +1,7 @@
+namespace alviRa.Unity.Tween
+{
+  public enum CurveType
+  {
+    Linear, Jelly, InBack, InSine, InCubic, OutSine, OutBack, OutCirc, OutCubic, JellyReverse
+  }
+}
