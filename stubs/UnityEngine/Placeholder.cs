@@ -1,0 +1,14 @@
+namespace UnityEngine { class _P{} }
+namespace UnityEngine.UI { class _P{} }
+namespace UnityEngine.EventSystems { class _P{} }
+namespace UnityEngine.SceneManagement { class _P{} }
+namespace UnityEngine.Video { class _P{} }
+namespace UnityEngine.Rendering { class _P{} }
+namespace UnityEngine.Rendering.Universal { class _P{} }
+namespace UnityEngine.Experimental.Rendering { class _P{} }
+namespace UnityEngine.InputSystem { class _P{} }
+namespace UnityEngine.InputSystem.UI { class _P{} }
+namespace UnityEngine.AddressableAssets { class _P{} }
+namespace UnityEngine.ResourceManagement.ResourceLocations { class _P{} }
+namespace UnityEngine.ResourceManagement.AsyncOperations { class _P{} }
+namespace TMPro { class _P{} }
