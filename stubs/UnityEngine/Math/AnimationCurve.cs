@@ -11,7 +11,7 @@ namespace UnityEngine
         Both = 3,
     }
 
-    public struct Keyframe
+    public partial struct Keyframe
     {
         public float time;
         public float value;
@@ -33,7 +33,7 @@ namespace UnityEngine
         }
     }
 
-    public class AnimationCurve
+    public partial class AnimationCurve
     {
         readonly List<Keyframe> keyList = new();
 

@@ -3,7 +3,7 @@ using static System.FormattableString;
 
 namespace UnityEngine
 {
-    public struct Color
+    public partial struct Color
     {
         public float r;
         public float g;

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Color32: not the engine; only the members this project calls.
 namespace UnityEngine
 {
-    public struct Color32
+    public partial struct Color32
     {
         public byte r;
         public byte g;

@@ -3,7 +3,7 @@ using M = System.MathF;
 
 namespace UnityEngine
 {
-    public static class Mathf
+    public static partial class Mathf
     {
         public const float PI = M.PI;
         public const float Deg2Rad = PI / 180f;

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Matrix4x4: not the engine; only the members this project calls.
 namespace UnityEngine
 {
-    public struct Matrix4x4
+    public partial struct Matrix4x4
     {
         // mRC: row R, column C.
         public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;

@@ -3,7 +3,7 @@ using static System.FormattableString;
 
 namespace UnityEngine
 {
-    public struct Rect
+    public partial struct Rect
     {
         public float x { get; set; }
         public float y { get; set; }

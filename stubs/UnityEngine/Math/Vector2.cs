@@ -3,7 +3,7 @@ using static System.FormattableString;
 
 namespace UnityEngine
 {
-    public struct Vector2 : System.IEquatable<Vector2>
+    public partial struct Vector2 : System.IEquatable<Vector2>
     {
         public float x;
         public float y;
@@ -12,6 +12,16 @@ namespace UnityEngine
         {
             this.x = x;
             this.y = y;
+        }
+
+        public float this[int index]
+        {
+            get => index == 0 ? x : y;
+            set
+            {
+                if (index == 0) x = value;
+                else y = value;
+            }
         }
 
         public static Vector2 zero => new(0, 0);

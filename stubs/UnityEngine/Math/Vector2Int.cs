@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Vector2Int: not the engine; only the members this project calls.
 namespace UnityEngine
 {
-    public struct Vector2Int : System.IEquatable<Vector2Int>
+    public partial struct Vector2Int : System.IEquatable<Vector2Int>
     {
         public int x;
         public int y;

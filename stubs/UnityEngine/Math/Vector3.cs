@@ -3,7 +3,7 @@ using static System.FormattableString;
 
 namespace UnityEngine
 {
-    public struct Vector3 : System.IEquatable<Vector3>
+    public partial struct Vector3 : System.IEquatable<Vector3>
     {
         public float x;
         public float y;

@@ -3,7 +3,7 @@ using static System.FormattableString;
 
 namespace UnityEngine
 {
-    public struct Vector4
+    public partial struct Vector4
     {
         public float x;
         public float y;
