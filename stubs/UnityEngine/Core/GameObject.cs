@@ -86,13 +86,16 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            if (componentType == typeof(RectTransform) && !(transform is RectTransform))
+            if (typeof(Transform).IsAssignableFrom(componentType))
             {
-                RectTransform rect = new RectTransform();
-                rect.gameObject = this;
-                rect.Adopt(transform);
-                components[0] = rect;
-                return rect;
+                if (componentType == typeof(RectTransform) && !(transform is RectTransform))
+                {
+                    RectTransform rect = new RectTransform();
+                    rect.gameObject = this;
+                    rect.Adopt(transform);
+                    components[0] = rect;
+                }
+                return transform;
             }
 
             Component component = (Component)Activator.CreateInstance(componentType, true);
@@ -240,7 +243,7 @@ namespace UnityEngine
         }
 
         /// <summary>Instantiate: a deep copy of the hierarchy named "name(Clone)"; the copy is awoken once whole.</summary>
-        internal static GameObject CloneHierarchy(GameObject original, Transform parent, bool worldPositionStays)
+        internal static GameObject CloneHierarchy(GameObject original, Transform parent, bool worldPositionStays, string name = null)
         {
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject clone = CopyObjects(original, map);
@@ -248,7 +251,7 @@ namespace UnityEngine
             {
                 if (pair.Key is Component source) CopyFields(source, pair.Value, map, false);
             }
-            clone.name = original.name + "(Clone)";
+            clone.name = name ?? original.name + "(Clone)";
 
             if (parent != null)
             {
