@@ -130,6 +130,15 @@ namespace alviRa.Unity
             onInitialized?.Invoke();
         }
 
+        /// <summary>
+        /// 启动：Unity 在游戏开始时调用
+        /// </summary>
+        [UnityEngine.RuntimeInitializeOnLoadMethod]
+        private static async void Boot()
+        {
+            await Initialize();
+        }
+
         public static T GetModule<T>() where T : Module
         {
             return moduleManager.GetModule<T>();
