@@ -386,6 +386,7 @@ namespace alviRa.winML{
                 switch (winMLData.type){
                     case DataType.List:
                         var list = reference as IList;
+                        objectDictionary.Add((winMLData as ListData).referenceID, list);
                         list.Clear();
                         FillDataIntoList(winMLData as ListData, list, reference.GetType());
                         break;
@@ -394,6 +395,7 @@ namespace alviRa.winML{
                         break;
                     case DataType.Dictionary:
                         var dictionary = reference as IDictionary;
+                        objectDictionary.Add((winMLData as DictionaryData).referenceID, dictionary);
                         dictionary.Clear();
                         FillDataIntoDictionary(winMLData as DictionaryData, dictionary, reference.GetType());
                         break;

@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using alviRa.Sequencing.Process;
+using alviRa.winML;
+using alviRa.winML.Exceptions;
+using Xunit;
+
+namespace Tests.WinML
+{
+    [System.Flags] public enum Flags { None = 0, A = 1, B = 2, C = 4 }
+    public struct Pt { public int x, y; }
+    public class Box<T> { public T v; }
+    public class Money { public int cents; public string currency; }
+    public class Node { public string name; public Node child; public Node(string name) => this.name = name; }
+
+    public class Graph
+    {
+        public int i; public long l; public float f; public double d; public bool b;
+        public string s, nothing;
+        public List<int> ints = new List<int>();
+        public List<int> intsAgain;
+        public Dictionary<Flags, Node> map;
+        public Flags flags;
+        public Node shared, nested;
+        public List<Node> nodes;
+        public int? some, none;
+        public Pt pt;
+        public Money money, moneyAgain;
+        public List<object> mixed;
+        public object nestedGeneric, box;
+        [WinMLSerializable] private int hidden;
+        [WinMLSerializable] public int prop { get => hidden; set => hidden = value; }
+
+        public static Graph Make()
+        {
+            var shared = new Node("shared");
+            var money = new Money { cents = 1250, currency = "EUR" };
+            var g = new Graph
+            {
+                i = -7, l = long.MaxValue, f = 0.1f, d = 1e-300, b = true,
+                s = "say \"hi\", then\r\nnew line \\ ok", flags = Flags.A | Flags.C,
+                map = new Dictionary<Flags, Node> { [Flags.A | Flags.B] = shared, [Flags.None] = null },
+                shared = shared, nested = new Node("outer") { child = new Node("inner") { child = shared } },
+                nodes = new List<Node> { shared, null }, some = 5, pt = new Pt { x = 3, y = -4 },
+                money = money, moneyAgain = money,
+                mixed = new List<object> { 1, 2L, 3f, "x", Flags.B, null },
+                nestedGeneric = new Dictionary<string, List<int>> { ["k"] = new List<int> { 9 } },
+                box = new Box<string> { v = "boxed" }, prop = 42,
+            };
+            g.ints.AddRange(new[] { 1, 2, 3 });
+            g.intsAgain = g.ints;
+            return g;
+        }
+
+        public void Check()
+        {
+            var e = Make();
+            Assert.Equal((e.i, e.l, e.f, e.d, e.b, e.s, e.flags, e.some, e.none, e.pt, e.prop),
+                (i, l, f, d, b, s, flags, some, none, pt, prop));
+            Assert.Null(nothing);
+            Assert.Equal(e.ints, ints);
+            Assert.Same(ints, intsAgain);
+            Assert.Same(shared, map[Flags.A | Flags.B]);
+            Assert.Null(map[Flags.None]);
+            Assert.Same(shared, nested.child.child);
+            Assert.Equal("inner", nested.child.name);
+            Assert.Same(shared, nodes[0]);
+            Assert.Null(nodes[1]);
+            Assert.Equal((1250, "EUR"), (money.cents, money.currency));
+            Assert.Same(money, moneyAgain);
+            Assert.Equal(e.mixed, mixed);
+            Assert.Equal(9, ((Dictionary<string, List<int>>)nestedGeneric)["k"][0]);
+            Assert.Equal("boxed", ((Box<string>)box).v);
+        }
+    }
+
+    public class LogStep : GeneralStep
+    {
+        public string word;
+        public override void Execute(ProcessContext processContext) => processContext.GetData<List<string>>().Add(word);
+    }
+
+    public class WinMLTests
+    {
+        static WinMLSerializer NewSerializer()
+        {
+            var serializer = new WinMLSerializer();
+            serializer.AddSerializationFunction<Money>(m => m.cents + "," + m.currency);
+            return serializer;
+        }
+
+        static WinMLDeserializer NewDeserializer()
+        {
+            var deserializer = new WinMLDeserializer();
+            deserializer.AddDeserializationFunction(t => new Money { cents = int.Parse(t.Split(',')[0]), currency = t.Split(',')[1] });
+            return deserializer;
+        }
+
+        [Fact]
+        public async Task GraphRoundTripsInTextFileAndAsyncForms()
+        {
+            var text = NewSerializer().Serialize(Graph.Make());
+            NewDeserializer().Deserialize<Graph>(text).Check();
+            // the parsed tree writes the same text back
+            Assert.Equal(text, NewDeserializer().Deserialize(text).ToString());
+
+            var path = Path.Combine(Path.GetTempPath(), "winml-test", "graph.txt");
+            NewSerializer().Serialize(Graph.Make(), path);
+            NewDeserializer().DeserializeFromFile<Graph>(path).Check();
+            NewSerializer().Serialize(NewDeserializer().DeserializeFromFile(path), path);
+            Assert.Equal(text, File.ReadAllText(path));
+
+            (await NewDeserializer().DeserializeAsync<Graph>(await NewSerializer().SerializeAsync(Graph.Make()))).Check();
+            await NewSerializer().SerializeAsync(Graph.Make(), path);
+            (await NewDeserializer().DeserializeFromFileAsync<Graph>(path)).Check();
+            Assert.Equal(text, NewSerializer().Serialize(await NewDeserializer().DeserializeAsync(text, typeof(object))));
+        }
+
+        [Fact]
+        public void HandWrittenMultiLineFileReads()
+        {
+            var text = @"Tests.WinML.Graph & 0 {
+                i = 1, l = 2, f = 3, d = 4L, b = false,
+                s = ""two
+lines"",
+                flags = Tests.WinML.Flags & A, B,
+                map = < Tests.WinML.Flags , Tests.WinML.Node > & 1 (
+                    Tests.WinML.Flags & B, C : Tests.WinML.Node & 2 { name = ""n"" }
+                ),
+                nodes = <Tests.WinML.Node> & 3 [ 2 * , null ],
+                some = ? null,
+                money = Tests.WinML.Money & 4 ^5,USD^
+            }";
+            var g = NewDeserializer().Deserialize<Graph>(text);
+            Assert.Equal((1, 2L, 3f, 4d, false, "two\nlines", Flags.A | Flags.B), (g.i, g.l, g.f, g.d, g.b, g.s.Replace("\r", ""), g.flags));
+            Assert.Same(g.map[Flags.B | Flags.C], g.nodes[0]);
+            Assert.Equal((null, 5, "USD"), (g.some, g.money.cents, g.money.currency));
+        }
+
+        [Fact]
+        public void ProcessWithStepsRoundTripsAndPlays()
+        {
+            var process = new Process();
+            ((StartStep)process.startStep).nextStepsList.Add("a");
+            process.AddStep(new LogStep { guid = "a", word = "hello", nextStepsList = { "b", "c" } });
+            process.AddStep(new LogStep { guid = "b", word = "muted", muted = true, nextStepsList = { "c" } });
+            process.AddStep(new LogStep { guid = "c", word = "world" });
+
+            var copy = new WinMLDeserializer().Deserialize<Process>(new WinMLSerializer().Serialize(process));
+            var log = new List<string>();
+            copy.Play(log);
+            Assert.Equal(new[] { "hello", "world", "world" }, log);
+        }
+
+        [Fact]
+        public void WrongKindAndReentrantCallsThrow()
+        {
+            Assert.Throws<WinMLDataTypeException>(() => new WinMLDeserializer().Deserialize<int>("5L"));
+            Assert.Throws<WinMLDataTypeException>(() => new WinMLDeserializer().Deserialize<Graph>("Tests.WinML.Graph&0{s=1}"));
+            Assert.Equal(5d, new WinMLDeserializer().Deserialize<double>("5L"));
+
+            var deserializer = new WinMLDeserializer();
+            deserializer.AddDeserializationFunction(t => new Money { cents = deserializer.Deserialize<int>(t) });
+            Assert.Throws<MultithreadingNotSupportedException>(() => deserializer.Deserialize<Money>("Tests.WinML.Money&0^1^"));
+            Assert.Equal(3, deserializer.Deserialize<int>("3"));
+
+            var serializer = new WinMLSerializer();
+            serializer.AddSerializationFunction<Money>(m => serializer.Serialize(m.cents));
+            Assert.Throws<MultithreadingNotSupportedException>(() => serializer.Serialize(new Money()));
+        }
+    }
+}
