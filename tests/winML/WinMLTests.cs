@@ -2,8 +2,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using alviRa.Sequencing.Process;
+using alviRa.Unity.Serialization;
 using alviRa.winML;
 using alviRa.winML.Exceptions;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.WinML
@@ -32,30 +34,27 @@ namespace Tests.WinML
         [WinMLSerializable] private int hidden;
         [WinMLSerializable] public int prop { get => hidden; set => hidden = value; }
 
-        public static Graph Make()
+        public virtual void Fill()
         {
             var shared = new Node("shared");
-            var money = new Money { cents = 1250, currency = "EUR" };
-            var g = new Graph
-            {
-                i = -7, l = long.MaxValue, f = 0.1f, d = 1e-300, b = true,
-                s = "say \"hi\", then\r\nnew line \\ ok", flags = Flags.A | Flags.C,
-                map = new Dictionary<Flags, Node> { [Flags.A | Flags.B] = shared, [Flags.None] = null },
-                shared = shared, nested = new Node("outer") { child = new Node("inner") { child = shared } },
-                nodes = new List<Node> { shared, null }, some = 5, pt = new Pt { x = 3, y = -4 },
-                money = money, moneyAgain = money,
-                mixed = new List<object> { 1, 2L, 3f, "x", Flags.B, null },
-                nestedGeneric = new Dictionary<string, List<int>> { ["k"] = new List<int> { 9 } },
-                box = new Box<string> { v = "boxed" }, prop = 42,
-            };
-            g.ints.AddRange(new[] { 1, 2, 3 });
-            g.intsAgain = g.ints;
-            return g;
+            (i, l, f, d, b, s, flags) = (-7, long.MaxValue, 0.1f, 1e-300, true, "say \"hi\", then\r\nnew line \\ ok", Flags.A | Flags.C);
+            map = new Dictionary<Flags, Node> { [Flags.A | Flags.B] = shared, [Flags.None] = null };
+            this.shared = shared;
+            nested = new Node("outer") { child = new Node("inner") { child = shared } };
+            nodes = new List<Node> { shared, null };
+            (some, pt, prop) = (5, new Pt { x = 3, y = -4 }, 42);
+            money = moneyAgain = new Money { cents = 1250, currency = "EUR" };
+            mixed = new List<object> { 1, 2L, 3f, "x", Flags.B, null };
+            nestedGeneric = new Dictionary<string, List<int>> { ["k"] = new List<int> { 9 } };
+            box = new Box<string> { v = "boxed" };
+            ints.AddRange(new[] { 1, 2, 3 });
+            intsAgain = ints;
         }
 
-        public void Check()
+        public virtual void Check()
         {
-            var e = Make();
+            var e = new Graph();
+            e.Fill();
             Assert.Equal((e.i, e.l, e.f, e.d, e.b, e.s, e.flags, e.some, e.none, e.pt, e.prop),
                 (i, l, f, d, b, s, flags, some, none, pt, prop));
             Assert.Null(nothing);
@@ -81,41 +80,82 @@ namespace Tests.WinML
         public override void Execute(ProcessContext processContext) => processContext.GetData<List<string>>().Add(word);
     }
 
+    public class UnityGraph : Graph
+    {
+        public Rect rect;
+        public Vector2Int cell;
+        public AnimationCurve curve;
+
+        public override void Fill()
+        {
+            base.Fill();
+            (rect, cell, curve) = (new Rect(1.5f, -2, 30, 40), new Vector2Int(3, -4), new AnimationCurve());
+            curve.AddKey(new Keyframe(0, 1, 0.5f, -0.5f, 0.25f, 0.75f) { weightedMode = WeightedMode.Both });
+            curve.AddKey(new Keyframe(2, 3, 0, 0, 0, 0));
+        }
+
+        public override void Check()
+        {
+            base.Check();
+            var e = new UnityGraph();
+            e.Fill();
+            Assert.Equal((e.rect, e.cell), (rect, cell));
+            Assert.Equal(e.curve.keys, curve.keys);
+        }
+    }
+
     public class WinMLTests
     {
-        static WinMLSerializer NewSerializer()
+        static T Make<T>() where T : Graph, new()
+        {
+            var graph = new T();
+            graph.Fill();
+            return graph;
+        }
+
+        /// <summary>
+        /// Text, file and async forms; serializer and deserializer are WinML's or 019's wrappers.
+        /// </summary>
+        static async Task<string> RoundTrips<T>(dynamic serializer, dynamic deserializer, string path) where T : Graph, new()
+        {
+            string text = serializer.Serialize(Make<T>());
+            ((T)deserializer.Deserialize<T>(text)).Check();
+            serializer.Serialize(Make<T>(), path);
+            ((T)deserializer.DeserializeFromFile<T>(path)).Check();
+            ((T)await deserializer.DeserializeAsync<T>((string)await serializer.SerializeAsync(Make<T>()))).Check();
+            await serializer.SerializeAsync(Make<T>(), path);
+            ((T)await deserializer.DeserializeFromFileAsync<T>(path)).Check();
+            return text;
+        }
+
+        static readonly string path = Path.Combine(Path.GetTempPath(), "winml-test", "graph.txt");
+
+        [Fact]
+        public async Task GraphRoundTripsThroughWinML()
         {
             var serializer = new WinMLSerializer();
             serializer.AddSerializationFunction<Money>(m => m.cents + "," + m.currency);
-            return serializer;
-        }
-
-        static WinMLDeserializer NewDeserializer()
-        {
             var deserializer = new WinMLDeserializer();
-            deserializer.AddDeserializationFunction(t => new Money { cents = int.Parse(t.Split(',')[0]), currency = t.Split(',')[1] });
-            return deserializer;
+            deserializer.AddDeserializationFunction(ReadMoney);
+            var text = await RoundTrips<Graph>(serializer, deserializer, path);
+
+            // the parsed tree writes the same text back
+            serializer.Serialize(deserializer.Deserialize(text), path);
+            Assert.Equal(text, File.ReadAllText(path));
+            Assert.Equal(text, serializer.Serialize(await deserializer.DeserializeAsync(text, typeof(object))));
         }
 
         [Fact]
-        public async Task GraphRoundTripsInTextFileAndAsyncForms()
+        public async Task UnityGraphRoundTripsThroughSerializer()
         {
-            var text = NewSerializer().Serialize(Graph.Make());
-            NewDeserializer().Deserialize<Graph>(text).Check();
-            // the parsed tree writes the same text back
-            Assert.Equal(text, NewDeserializer().Deserialize(text).ToString());
-
-            var path = Path.Combine(Path.GetTempPath(), "winml-test", "graph.txt");
-            NewSerializer().Serialize(Graph.Make(), path);
-            NewDeserializer().DeserializeFromFile<Graph>(path).Check();
-            NewSerializer().Serialize(NewDeserializer().DeserializeFromFile(path), path);
-            Assert.Equal(text, File.ReadAllText(path));
-
-            (await NewDeserializer().DeserializeAsync<Graph>(await NewSerializer().SerializeAsync(Graph.Make()))).Check();
-            await NewSerializer().SerializeAsync(Graph.Make(), path);
-            (await NewDeserializer().DeserializeFromFileAsync<Graph>(path)).Check();
-            Assert.Equal(text, NewSerializer().Serialize(await NewDeserializer().DeserializeAsync(text, typeof(object))));
+            var serializer = new Serializer();
+            serializer.AddCustomSerializationFunction<Money>(m => m.cents + "," + m.currency);
+            var deserializer = new Deserializer();
+            deserializer.AddCustomDeserializationFunction(ReadMoney);
+            await RoundTrips<UnityGraph>(serializer, deserializer, path);
         }
+
+        static Money ReadMoney(string text) => new Money { cents = int.Parse(text.Split(',')[0]), currency = text.Split(',')[1] };
 
         [Fact]
         public void HandWrittenMultiLineFileReads()
@@ -132,7 +172,10 @@ lines"",
                 some = ? null,
                 money = Tests.WinML.Money & 4 ^5,USD^
             }";
-            var g = NewDeserializer().Deserialize<Graph>(text);
+            File.WriteAllText(path, text);
+            var deserializer = new WinMLDeserializer();
+            deserializer.AddDeserializationFunction(ReadMoney);
+            var g = deserializer.DeserializeFromFile<Graph>(path);
             Assert.Equal((1, 2L, 3f, 4d, false, "two\nlines", Flags.A | Flags.B), (g.i, g.l, g.f, g.d, g.b, g.s.Replace("\r", ""), g.flags));
             Assert.Same(g.map[Flags.B | Flags.C], g.nodes[0]);
             Assert.Equal((null, 5, "USD"), (g.some, g.money.cents, g.money.currency));
