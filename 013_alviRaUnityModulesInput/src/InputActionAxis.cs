@@ -24,9 +24,7 @@ namespace alviRa.Unity.Modules.Input
         public override void BindingAction(InputAction inputAction)
         {
             base.BindingAction(inputAction);
-            // Fires on started only, so onChanged reports the value at the start of an actuation,
-            // not each later change; use GetValue to poll.
-            inputAction.started += callbackContext => onChanged?.Invoke(callbackContext.ReadValue<float>());
+            inputAction.performed += callbackContext => onChanged?.Invoke(callbackContext.ReadValue<float>());
         }
 
         public void Clear()

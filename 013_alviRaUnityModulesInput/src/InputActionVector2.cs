@@ -24,8 +24,7 @@ namespace alviRa.Unity.Modules.Input
         public override void BindingAction(InputAction inputAction)
         {
             base.BindingAction(inputAction);
-            // Uses performed, unlike InputActionAxis which uses started, so onChanged fires on
-            // every value change while the control moves.
+            // Uses performed, so onChanged fires on every value change while the control moves.
             inputAction.performed += callbackContext => onChanged?.Invoke(callbackContext.ReadValue<Vector2>());
         }
 

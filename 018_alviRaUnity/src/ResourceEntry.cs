@@ -24,7 +24,7 @@ namespace alviRa.Unity
         /// <summary>
         /// Manifest loading skips entries made here.
         /// </summary>
-        public static ResourceEntry EmptyResourceEntry() { return new ResourceEntry(string.Empty, int.MinValue); }
+        public static ResourceEntry EmptyResourceEntry() { return new ResourceEntry(int.MinValue); }
 
         public static ResourceEntry AssetResourceEntry( string path) { return new ResourceEntry(path, ResourceType.Asset); }
 
@@ -43,6 +43,8 @@ namespace alviRa.Unity
             this.resourceType = resourceType;
 
         }
+
+        private ResourceEntry(int count) : this(string.Empty, ResourceType.Asset) { this.count = count; }
 
         internal ResourceEntry( string path, int number)
         {

@@ -252,6 +252,17 @@ namespace alviRa.Unity.ResourceManagement
 
         }
 
+        public static T GetAsset<T>(string path) where T : Object
+        {
+
+            if(assetDictionary.TryGetValue(path, out var asset)) return asset.unityObject as T;
+
+            Debug.LogError("Resource.GetAsset: 资产 " + path + " 未加载!");
+
+            return null;
+
+        }
+
         public static GameObject GetMultitonGameObject(string path)
         {
 
