@@ -32,7 +32,6 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
         public InputActionType type { get; }
-        public IReadOnlyList<InputBinding> bindings => bindingList;
         public bool enabled { get; private set; }
 
         public event Action<CallbackContext> started;
