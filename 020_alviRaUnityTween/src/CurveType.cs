@@ -2,6 +2,6 @@ namespace alviRa.Unity.Tween
 {
   public enum CurveType
   {
-    Linear, Jelly, InBack, InSine, InCubic, OutSine, OutBack, OutCirc, OutCubic, JellyReverse
+    Linear, Jelly, InBack, InSine, InCubic, OutSine, OutBack, OutCirc, OutCubic, JellyReverse, InQuart
   }
 }

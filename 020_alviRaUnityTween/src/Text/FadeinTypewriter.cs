@@ -364,6 +364,7 @@ namespace alviRa.Unity.Tween.Text
       {
         cache.fadeCharStartIndex = nextStartCharIndex;
         UpdateFadeCharStart(cache.fadeCharStartIndex, ref cache);
+        return;
       }
 
       if (left > cache.fadeinRange.x)

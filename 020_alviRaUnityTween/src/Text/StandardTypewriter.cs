@@ -79,7 +79,12 @@ namespace alviRa.Unity.Tween.Text
         throw new Exception($"{nameof(StandardTypewriter)}.{nameof(Start)}: 未指定 {nameof(textMeshProUGUI)}");
       }
 
+      // Stop clears text and color, so the ones just passed (or those of the run being replaced) are kept.
+      string text = this.text;
+      Color? color = initialColor;
       Stop(false);
+      this.text = text;
+      initialColor = color;
 
       // A null text means the component keeps its current text, which is then revealed.
       text ??= textMeshProUGUI.text;

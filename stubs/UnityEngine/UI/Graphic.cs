@@ -1,12 +1,5 @@
-// Stand-in for Unity's uGUI UIBehaviour, Graphic and MaskableGraphic and for UnityEngine.CanvasGroup: not the engine;
-// only the members this project calls. Other parts of the UI stand-in add to these partial classes.
-namespace UnityEngine.EventSystems
-{
-    public abstract partial class UIBehaviour : MonoBehaviour
-    {
-    }
-}
-
+// Stand-in for Unity's uGUI Graphic and MaskableGraphic and for UnityEngine.CanvasGroup: not the engine; only the
+// members this project calls. Other parts of the UI stand-in add to these partial classes.
 namespace UnityEngine.UI
 {
     public abstract partial class Graphic : EventSystems.UIBehaviour
