@@ -22,6 +22,8 @@ namespace TMPro
             get => m_text;
             set
             {
+                // What the player would read: text set on a text in the scene is printed.
+                if (value != m_text && !gameObject.isAsset) System.Console.WriteLine($"Text {name}: {value}");
                 m_text = value;
                 havePropertiesChanged = true;
             }
