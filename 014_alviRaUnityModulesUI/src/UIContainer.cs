@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using alviRa.Unity.Coroutine;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -7,8 +7,6 @@ using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using alviRa.Unity.Coroutine;
-using alviRa.Unity.Mathematics;
 using Object = UnityEngine.Object;
 
 namespace alviRa.Unity.Modules.UI
@@ -135,7 +133,7 @@ namespace alviRa.Unity.Modules.UI
         {
             // Only the canvas raycaster is queried, so world objects and other canvases are not
             // counted.
-            var e = new PointerEventData(EventSystem.current);
+            var e = new PointerEventData(global::UnityEngine.EventSystems.EventSystem.current);
             e.position = screenPoint;
             graphicRaycaster.Raycast(e, resultAppendList);
             var r = resultAppendList.Count != 0;
@@ -406,9 +404,11 @@ namespace alviRa.Unity.Modules.UI
             {
                 panel.openedPanel = null;
                 var module = Runtime.GetModule<UIModuleBase>();
-                // Only root panels are removed from the module's root list here.
+                // Root panels leave the module's root list, subpanels their parent's list.
                 if (panel.parent == null)
                     module.rootOpenedPanelList.Remove(this);
+                else
+                    ((UIPanel)panel.parent).openedPanel.subpanelList.Remove(this);
                 // Detached before destruction so the object leaves the hierarchy immediately,
                 // since Object.Destroy acts at frame end.
                 panel.transform.SetParent(null, false);
