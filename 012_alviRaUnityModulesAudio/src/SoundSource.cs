@@ -77,12 +77,16 @@ namespace alviRa.Unity.Modules.Audio
             // overwrite the volume or stop or pause the sound later.
             coroutine?.Stop();
             audioSource.Stop();
+            // A faded stop leaves the AudioSource at 0, so the logical volume is set back for the
+            // next play.
+            UpdateVolumeToAudioSource(volume);
         }
 
         public void Pause()
         {
             coroutine?.Stop();
             audioSource.Pause();
+            UpdateVolumeToAudioSource(volume);
         }
 
         public void Unpause()
@@ -219,7 +223,8 @@ namespace alviRa.Unity.Modules.Audio
 
         private IEnumerator FadeinFromUnpauseProcess(float fadein)
         {
-            // Resumes at the faded-out level, near 0, and then rises to the logical volume.
+            // Resumes, then the fade starts from 0 in this same frame and rises to the logical
+            // volume.
             Unpause();
             yield return FadeinProcess(fadein);
         }
