@@ -18,7 +18,7 @@ namespace UnityEngine.EventSystems
 
     public partial class EventSystem
     {
-        public static EventSystem current { get; set; }
+        public static EventSystem current { get; private set; }
 
         protected override void OnEnable()
         {

@@ -35,7 +35,7 @@ namespace UnityEngine
 
         public Material(Shader shader) => this.shader = shader;
 
-        public Shader shader { get; set; }
+        public Shader shader { get; }
 
         public Texture mainTexture
         {
