@@ -11,6 +11,7 @@ using alviRa.Unity;
 using alviRa.Unity.Tween;
 using alviRa.Unity.Modules.Audio;
 using MemeWar.Runtime.Modules.Audio;
+using MemeWar.Runtime.Modules.Resources;
 
 namespace MemeWar.Runtime.Battle
 {
@@ -28,6 +29,17 @@ namespace MemeWar.Runtime.Battle
         private RoleManager roleManager;
 
         private BattleCommonConfig battleCommonConfig;
+
+        /// <summary>
+        /// The game's start: runs after GameSystem.Initialize has opened the curtain that Start lifts.
+        /// </summary>
+        [RuntimeInitializeMethod(RuntimeInitializeLoadType.AfterSceneLoad, 1)]
+        private static async Task Launch()
+        {
+            var battleController = new BattleController();
+            await battleController.Initialize();
+            battleController.Start();
+        }
 
         public override async Task Initialize()
         {
@@ -165,13 +177,12 @@ namespace MemeWar.Runtime.Battle
 
         private async void Win(TeamType teamType)
         {
+            // Input is switched off first, so no card is played once the battle is decided.
+            alviRa.Unity.Runtime.GetModule<InputModule>().Disable();
             resultUI.SetResult(teamType);
             await battleUI.Hide();
             AudioModule.sound.Play(ResourcesModule.sound.Get(battleCommonConfig.victorySound));
             resultUI.Show();
-            // Input is switched off only after the result is on screen, so players can still act
-            // during the battle UI hide.
-            alviRa.Unity.Runtime.GetModule<InputModule>().Disable();
         }
 
         private async Task LoadResources()
@@ -192,7 +203,7 @@ namespace MemeWar.Runtime.Battle
                     resourceManifest.AddAssetEntry(ResourcesModule.voice / cardConfig.voiceName);
 
                 // Five pooled copies of each card's prefab are prepared up front.
-                resourceManifest.AddMultitonGameObjectEntry(ResourcesModule.role / cardConfig.prefabName, capacity: 5);
+                resourceManifest.AddMultitonGameObjectEntry(ResourcesModule.role / cardConfig.prefabName, number: 5);
             }
 
             // Loaded after the card configs but before the manifest is loaded, because the shared
@@ -248,12 +259,10 @@ namespace MemeWar.Runtime.Battle
             unit.HitBase();
 
             // Health can go below zero in one hit; with baseHP 10 and a hit of 12, hp becomes -2
-            // and the base still blows up.
-            if (hp > 0)
+            // and the base still blows up. Only the hit that brings hp to zero booms the base.
+            if (hp > 0 || hp + unit.damage <= 0)
                 return;
 
-            // Not guarded against repeat hits, so every later enemy collision after hp reaches
-            // zero raises onBaseBoom again and calls Win again.
             onBaseBoom?.Invoke();
         }
     }
