@@ -60,9 +60,10 @@ namespace MemeWar.Runtime.Battle
 
         private async void Play(int index)
         {
-            CardConfig cardConfig = hand[index];
             if (!available[index])
                 return;
+
+            CardConfig cardConfig = hand[index];
 
             // 牌位在出牌动画期间为空, 动画结束后才补牌
             energy -= cardConfig.cost;

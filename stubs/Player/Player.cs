@@ -111,8 +111,8 @@ public static class Player
             bool visible = panel.gameObject.activeInHierarchy && (group == null || group.alpha > 0f) && (graphic == null || group != null || graphic.color.a > 0f);
             if (panelsShown.TryGetValue(name, out bool was) ? was != visible : visible)
             {
-                IEnumerable<string> texts = panel.GetComponentsInChildren<TMP_Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t));
-                Console.WriteLine(visible ? $"UI: {name} shown {string.Join(" | ", texts)}" : $"UI: {name} hidden");
+                string texts = string.Join(" | ", panel.GetComponentsInChildren<TMP_Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)));
+                Console.WriteLine(visible ? $"UI: {name} shown {texts}".TrimEnd() : $"UI: {name} hidden");
             }
             panelsShown[name] = visible;
 
