@@ -12,6 +12,7 @@ static class Play
 
     private static int Main()
     {
+        Console.OutputEncoding = System.Text.Encoding.UTF8;
         TextWriter console = Console.Out;
         Console.SetOut(screen);
         try
