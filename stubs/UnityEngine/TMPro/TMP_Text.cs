@@ -17,13 +17,20 @@ namespace TMPro
         private Bounds m_bounds;
         private readonly TMP_TextInfo m_textInfo = new TMP_TextInfo();
 
+        private string PathBelowRoot()
+        {
+            string path = name;
+            for (Transform t = transform.parent; t != null && t.parent != null; t = t.parent) path = t.name + "/" + path;
+            return path;
+        }
+
         public string text
         {
             get => m_text;
             set
             {
                 // What the player would read: text set on a text in the scene is printed.
-                if (value != m_text && !gameObject.isAsset) System.Console.WriteLine($"Text {name}: {value}");
+                if (value != m_text && !gameObject.isAsset) System.Console.WriteLine($"Text {PathBelowRoot()}: {value}");
                 m_text = value;
                 havePropertiesChanged = true;
             }
