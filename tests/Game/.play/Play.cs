@@ -21,7 +21,7 @@ static class Play
             Until("UI: CurtainUI hidden", _ => null);
             Player.Frame(0.05f);
             Player.Frame(0.05f, ' ');
-            Until("Text Countdown: 发牌!", _ => null);
+            Until("/Countdown: 发牌!", _ => null);
             int hits = 0, reacting = 0;
             Until("UI: ResultUI shown", i =>
             {
