@@ -134,12 +134,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => FindAll<T>(this, false, false).ToArray();
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            List<T> found = FindAll<T>(this, includeInactive, true);
-            return found.Count > 0 ? found[0] : default;
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => FindAll<T>(this, includeInactive, true).ToArray();
 
         public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);

@@ -59,13 +59,10 @@ namespace UnityEngine
         private readonly TaskCompletionSource<bool> completion = new TaskCompletionSource<bool>();
 
         public bool isDone => completion.Task.IsCompleted;
-        public float progress => isDone ? 1f : 0f;
-        public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             completion.TrySetResult(true);
-            completed?.Invoke(this);
         }
 
         public TaskAwaiter GetAwaiter() => ((Task)completion.Task).GetAwaiter();

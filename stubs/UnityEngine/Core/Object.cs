@@ -31,8 +31,6 @@ namespace UnityEngine
         /// <summary>Set once the object is destroyed: it then compares equal to null.</summary>
         internal bool destroyed;
 
-        public int GetInstanceID() => instanceID;
-
         internal static bool IsAlive(Object o) => (object)o != null && !o.destroyed;
 
         public static implicit operator bool(Object o) => IsAlive(o);

@@ -147,9 +147,6 @@ namespace UnityEngine
             m_Parent.children.Insert(Math.Clamp(index, 0, m_Parent.children.Count), this);
         }
 
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
         /// <summary>Takes over the place of a plain Transform when a RectTransform is added.</summary>
         internal void Adopt(Transform old)
         {
