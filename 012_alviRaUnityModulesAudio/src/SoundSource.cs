@@ -73,20 +73,21 @@ namespace alviRa.Unity.Modules.Audio
 
         public void Stop()
         {
-            // Every action first stops any running fade, so a fade started earlier cannot
-            // overwrite the volume or stop or pause the sound later.
-            coroutine?.Stop();
             audioSource.Stop();
             // A faded stop leaves the AudioSource at 0, so the logical volume is set back for the
             // next play.
             UpdateVolumeToAudioSource(volume);
+            // Every action stops any running fade, so a fade started earlier cannot overwrite the
+            // volume or stop or pause the sound later. Here it comes last, because code awaiting
+            // the fade resumes inside this call and must act after the stop.
+            coroutine?.Stop();
         }
 
         public void Pause()
         {
-            coroutine?.Stop();
             audioSource.Pause();
             UpdateVolumeToAudioSource(volume);
+            coroutine?.Stop();
         }
 
         public void Unpause()
@@ -202,8 +203,7 @@ namespace alviRa.Unity.Modules.Audio
         private IEnumerator FadeoutToStopProcess(float fadeout)
         {
             yield return FadeoutProcess(fadeout);
-            // Stop also clears the coroutine field that is running this routine, so it must be the
-            // last step.
+            // Stop ends the coroutine that runs this routine, so it is the last step.
             Stop();
         }
 

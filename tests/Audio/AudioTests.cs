@@ -68,7 +68,20 @@ namespace Tests.Audio
             music.Play(Clip(10f));
             Assert.True(music.playing);
             Assert.Equal(0.6f, source.volume);
+
+            // Code that awaits the faded stop starts the next track after the stop is done.
+            Task next = StopThenFadein();
+            Frames.Until(() => next.IsCompleted, 4f);
+            Frames.Run(5);
+            Assert.True(music.playing);
+            Assert.Equal(0.6f, source.volume);
             music.Release();
+
+            async Task StopThenFadein()
+            {
+                await music.Stop(1f);
+                await music.PlayWithFadein(Clip(10f), 1f);
+            }
         }
 
         [Fact]
@@ -88,12 +101,17 @@ namespace Tests.Audio
             Frames.Until(() => unpause.IsCompleted, 2f);
             Assert.Equal(0.6f, source.volume);
 
-            pause = music.Pause(0.5f);
+            pause = PauseThenUnpause();
             Frames.Until(() => pause.IsCompleted, 2f);
-            music.Unpause();
             Assert.True(music.playing);
             Assert.Equal(0.6f, source.volume);
             music.Release();
+
+            async Task PauseThenUnpause()
+            {
+                await music.Pause(0.5f);
+                music.Unpause();
+            }
         }
 
         [Fact]

@@ -172,6 +172,7 @@ lines"",
                 some = ? null,
                 money = Tests.WinML.Money & 4 ^5,USD^
             }";
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, text);
             var deserializer = new WinMLDeserializer();
             deserializer.AddDeserializationFunction(ReadMoney);
