@@ -75,6 +75,11 @@ namespace Tests.Tween
             typewriter.Stop();
             Assert.Equal(1f, text.color.a);
             Assert.Equal(new byte[] { 255, 255, 255, 255, 255 }, Alphas(text));
+
+            // Started without a text, it reveals the component's own.
+            typewriter.Start();
+            Frames.Run(1, frame);
+            Assert.Equal("again", text.text);
         }
 
         [Fact]

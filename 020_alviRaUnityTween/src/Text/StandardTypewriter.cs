@@ -80,11 +80,11 @@ namespace alviRa.Unity.Tween.Text
       }
 
       // Stop clears text and color, so the ones just passed (or those of the run being replaced) are kept.
-      string text = this.text;
-      Color? color = initialColor;
+      string keptText = text;
+      Color? keptColor = initialColor;
       Stop(false);
-      this.text = text;
-      initialColor = color;
+      text = keptText;
+      initialColor = keptColor;
 
       // A null text means the component keeps its current text, which is then revealed.
       text ??= textMeshProUGUI.text;
