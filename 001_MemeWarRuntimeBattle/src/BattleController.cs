@@ -31,6 +31,11 @@ namespace MemeWar.Runtime.Battle
         private BattleCommonConfig battleCommonConfig;
 
         /// <summary>
+        /// Set by the first Win: units left on the field may still bring the other base down later.
+        /// </summary>
+        private bool battleOver;
+
+        /// <summary>
         /// The game's start: runs after GameSystem.Initialize has opened the curtain that Start lifts.
         /// </summary>
         [RuntimeInitializeMethod(RuntimeInitializeLoadType.AfterSceneLoad, 1)]
@@ -177,6 +182,10 @@ namespace MemeWar.Runtime.Battle
 
         private async void Win(TeamType teamType)
         {
+            // Only the first base to fall decides the battle.
+            if (battleOver)
+                return;
+            battleOver = true;
             // Input is switched off first, so no card is played once the battle is decided.
             alviRa.Unity.Runtime.GetModule<InputModule>().Disable();
             resultUI.SetResult(teamType);

@@ -37,6 +37,7 @@ namespace Tests.Game
                 "Audio: play RoleCreated", "Audio: play Doge", "Doge(Clone) touches Doge(Clone)", "Audio: play RoleHit",
                 "RightBaseCollider touches", "Audio: play BuildingHit", "Camera: shook at (0.00, 1.80, -10.00)",
                 "Audio: play Victory", "UI: ResultUI shown 玩家1 胜利!", "Play: keys after the result",
+                "LeftBaseCollider touches Late",
             })
             {
                 at = screen.IndexOf(line, at, StringComparison.Ordinal);
@@ -46,6 +47,7 @@ namespace Tests.Game
             // Player 1 types right after each hit on the base; from the decisive hit on no card is played.
             int boom = screen.LastIndexOf("Audio: play BuildingHit", screen.IndexOf("Audio: play Victory"), StringComparison.Ordinal);
             Assert.DoesNotContain("RoleCreated", screen.Substring(boom));
+            // A base falling after the result changes nothing: one victory.
             Assert.Equal(1, screen.Split("Audio: play Victory").Length - 1);
         }
     }

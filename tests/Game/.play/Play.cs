@@ -1,10 +1,13 @@
 using System;
 using System.IO;
+using MemeWar.Runtime.Battle;
+using UnityEngine;
 
 // The player's start and frames (stubs/Player), with frames of 0.05 s one after the other and the keys typed by a
 // script that watches the screen: any key at the title once the curtain is gone; in the battle player 2 sends one
 // unit against player 1's first, player 1 plays whatever is playable for 10 s and from then on only right after
-// each hit on the base (so also right after the decisive one); after the result and a pause both players type on.
+// each hit on the base (so also right after the decisive one); after the result and a pause both players type on,
+// while a unit of player 2 left on the field brings player 1's base down too.
 // Prints the screen; the test reads it.
 static class Play
 {
@@ -35,6 +38,11 @@ static class Play
             });
             for (int i = 0; i < 20; i++) Player.Frame(0.05f);
             Console.WriteLine("Play: keys after the result");
+            GameObject late = new GameObject("Late") { tag = "Role" };
+            late.AddComponent<Rigidbody2D>().gravityScale = 0;
+            late.AddComponent<BoxCollider2D>();
+            late.transform.position = new Vector3(-7.5f, 0, 0);
+            late.AddComponent<Unit>().Initialize(TeamType.Right, 10, 1, null);
             for (int i = 0; i < 120; i++) Player.Frame(0.05f, "asdjkl"[i % 6]);
             return 0;
         }
