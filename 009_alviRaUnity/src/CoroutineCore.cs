@@ -21,6 +21,7 @@ namespace alviRa.Unity
 
         private bool timeScale = false;                             //协程暂停是否受TimeScale影响的标记
         private bool requestStop = false;
+        private bool continuing = false;                            //同一帧内需要继续更新的标记
 
         private float duration;                                     //需要等待的时间量
         private float currentTime;                                  //当前等待的时间量
@@ -102,39 +103,45 @@ namespace alviRa.Unity
         }
         private void RecursiveUpdate()
         {
-            if (requestStop)
+            // Continue asks for another pass in the same frame; looping here rather than calling back
+            // keeps the stack flat however many yields in a row need no wait.
+            do
             {
-                coroutineState = CoroutineState.Stopped;
-                return;
-            }
+                continuing = false;
+                if (requestStop)
+                {
+                    coroutineState = CoroutineState.Stopped;
+                    return;
+                }
 
-            switch (waitType)
-            {
-                case WaitType.None:
-                    NoneWait();
-                    break;
-                case WaitType.Time:
-                    TimeWait();
-                    break;
-                case WaitType.Task:
-                    TaskWait();
-                    break;
-                case WaitType.Custom:
-                    CustomWait();
-                    break;
-                case WaitType.Function:
-                    FunctionWait();
-                    break;
-                case WaitType.Coroutine:
-                    CoroutineWait();
-                    break;
-                case WaitType.Enumerator:
-                    EnumeratorWait();
-                    break;
-                case WaitType.AsyncOperation:
-                    AsyncOperationWait();
-                    break;
-            }
+                switch (waitType)
+                {
+                    case WaitType.None:
+                        NoneWait();
+                        break;
+                    case WaitType.Time:
+                        TimeWait();
+                        break;
+                    case WaitType.Task:
+                        TaskWait();
+                        break;
+                    case WaitType.Custom:
+                        CustomWait();
+                        break;
+                    case WaitType.Function:
+                        FunctionWait();
+                        break;
+                    case WaitType.Coroutine:
+                        CoroutineWait();
+                        break;
+                    case WaitType.Enumerator:
+                        EnumeratorWait();
+                        break;
+                    case WaitType.AsyncOperation:
+                        AsyncOperationWait();
+                        break;
+                }
+            } while (continuing);
         }
 
         private void NoneWait()
@@ -300,7 +307,7 @@ namespace alviRa.Unity
         private void Continue()
         {
             waitType = WaitType.None;
-            RecursiveUpdate();
+            continuing = true;
         }
 
         private void TaskWait()

@@ -18,7 +18,8 @@ namespace alviRa.Unity
         public void AddCoroutine(Coroutine coroutine)
         {
             // Handles are kept once each; the finish handler removes them so the list holds only
-            // live routines.
+            // live routines. A routine that already ended never raises it, so it is not kept.
+            if (!coroutine.running) return;
             if (coroutineList.Contains(coroutine)) return;
 
             coroutineList.Add(coroutine);

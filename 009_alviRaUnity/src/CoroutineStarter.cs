@@ -35,7 +35,7 @@ namespace alviRa.Unity
             }
 
             // The routine has already taken its first step here; if it ended at once, it is not
-            // running and AddCoroutine's finish handler never fires.
+            // running and AddCoroutine leaves it out.
             var coroutine = Start(enumerator);
             coroutineOwner.AddCoroutine(coroutine);
             return coroutine;

@@ -53,7 +53,7 @@ namespace Tests.Framework
             screen.DisableFixedAspect();
             StandIn.Resize(2000, 1000);
             Frames.Run(1);
-            Assert.Equal(new Rect(0f, 0.25f, 1f, 0.5f), camera.rect);
+            Assert.Equal(new Rect(0f, 0f, 1f, 1f), camera.rect);
             Assert.Equal(new Vector2Int(2000, 1000), screen.renderResolution);
             Assert.Equal(new Vector2(600, 10), screen.ScreenPointToRenderArea(new Vector2(600, 10)));
         }

@@ -39,6 +39,10 @@ namespace Tests.Unity
             task.SetResult(true);
             Frames.Until(() => !coroutine.running, 1f);
             Assert.Equal(new[] { "after 0", "after 1", "after 2", "after 3", "nested", "after 4", "after 5" }, log);
+
+            // Yields that need no wait go on in the same step, however many come in a row.
+            IEnumerator Loop() { for (int i = 0; i < 100000; i++) yield return Task.CompletedTask; }
+            Assert.False(CoroutineStarter.Start(Loop()).running);
         }
 
         [Fact]

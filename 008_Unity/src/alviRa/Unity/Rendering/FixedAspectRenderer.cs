@@ -50,8 +50,9 @@ namespace alviRa.Unity.Rendering
             }
 
             enabled = false;
-            // Ratios are reset, but the camera rect is not restored.
+            // Ratios and the camera rect go back to the full screen.
             widthRatio = heightRatio = 1;
+            fixedAspectRenderExecutor.Execute(new Rect(0, 0, widthRatio, heightRatio));
             Runtime.render.screen.onResolutionChanged -= OnResolutionChanged;
         }
 
