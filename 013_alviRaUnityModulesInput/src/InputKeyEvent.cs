@@ -164,20 +164,32 @@ namespace alviRa.Unity.Modules.Input
         }
 
         /// <summary>
-        /// While the task runs, every Invoke returns without calling listeners. If the task faults,
-        /// enabled stays false.
+        /// While the task runs, every Invoke returns without calling listeners. Listeners run again
+        /// once the task ends, also when it faults; the fault stays on the returned task.
         /// </summary>
         public async Task BlockUnilt(Task task)
         {
             enabled = false;
-            await task;
-            enabled = true;
+            try
+            {
+                await task;
+            }
+            finally
+            {
+                enabled = true;
+            }
         }
 
         /// <summary>
-        /// Clears immediately even during Invoke; any pending removals then find nothing.
+        /// During Invoke the removal is deferred like Remove's, so indices stay valid.
         /// </summary>
-        public void Clear() => listenerList.Clear();
+        public void Clear()
+        {
+            if (invoking)
+                waitForRemoveList.AddRange(listenerList);
+            else
+                listenerList.Clear();
+        }
 
         /// <summary> 删除可通用监听 </summary>
         public void Remove(Action listener) => RemoveCore(listener);

@@ -116,7 +116,17 @@ namespace Tests.Input
             Frames.Run(1);
             Tap(Key.A);
 
-            Assert.Equal(new[] { "once", "plain", "block", "plain", "async", "plain" }, log);
+            // A faulted async blocker lets the listeners run again; a Clear during the call lets it end.
+            var failing = new TaskCompletionSource<bool>();
+            down.AddAsyncBlockingOnce(() => failing.Task);
+            Tap(Key.A);
+            failing.SetException(new System.Exception("listener failed"));
+            Frames.Run(1);
+            down.Add(() => { log.Add("clear"); down.Clear(); });
+            Tap(Key.A);
+            Tap(Key.A);
+
+            Assert.Equal(new[] { "once", "plain", "block", "plain", "async", "plain", "clear", "plain" }, log);
         }
 
         [Fact]
