@@ -51,6 +51,15 @@ public class CircularImage : Image
 
     private Material? myMaterial;
 
+    /// <summary>
+    /// The hidden material is made for this instance alone, so it goes with it.
+    /// </summary>
+    protected override void OnDestroy()
+    {
+        if (myMaterial != null) Destroy(myMaterial);
+        base.OnDestroy();
+    }
+
     protected override void UpdateGeometry()
     {
         // Values are pushed again on every geometry rebuild so serialized values reach a newly

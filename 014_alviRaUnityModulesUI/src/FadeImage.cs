@@ -54,6 +54,15 @@ public class FadeImage : Image
 
     private Material? myMaterial;
 
+    /// <summary>
+    /// The hidden material is made for this instance alone, so it goes with it.
+    /// </summary>
+    protected override void OnDestroy()
+    {
+        if (myMaterial != null) Destroy(myMaterial);
+        base.OnDestroy();
+    }
+
     protected override void UpdateGeometry()
     {
         SetDataToMaterial();

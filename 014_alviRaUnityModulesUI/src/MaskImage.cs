@@ -53,6 +53,15 @@ public class MaskImage : Image
 
     private Material? myMaterial;
 
+    /// <summary>
+    /// The hidden material is made for this instance alone, so it goes with it.
+    /// </summary>
+    protected override void OnDestroy()
+    {
+        if (myMaterial != null) Destroy(myMaterial);
+        base.OnDestroy();
+    }
+
     protected override void UpdateGeometry()
     {
         // With no mask texture a white texture is bound, so the shader always has a texture to

@@ -50,6 +50,15 @@ namespace alviRa.Unity.Modules.UI
         }
 
         /// <summary>
+        /// The hidden material is made for this instance alone, so it goes with it.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            if (myMaterial != null) Destroy(myMaterial);
+            base.OnDestroy();
+        }
+
+        /// <summary>
         /// Serialized fields can change without going through the setters, so every rebuild pushes
         /// them again. A null mask is replaced by the white texture.
         /// </summary>

@@ -68,6 +68,15 @@ namespace alviRa.Unity.Modules.UI
         }
 
         /// <summary>
+        /// The hidden material is made for this instance alone, so it goes with it.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            if (myMaterial != null) Destroy(myMaterial);
+            base.OnDestroy();
+        }
+
+        /// <summary>
         /// Grouped setters overwrite only the named corners, e.g. SetRadiusTop(8) on radii of 2
         /// gives (2,2,8,8) in radiusArray order.
         /// </summary>

@@ -97,7 +97,11 @@ public abstract class UIContainer
         // stays intact during Select.
         await Task.WhenAll(subUIContainerList.Select(subUIContainer => subUIContainer.CloseCore()));
 
-        showOrHideCoroutine?.Stop();
+        // A running hide is left to end, so it still deactivates the object; a running show stops.
+        if (hiding && showOrHideCoroutine != null)
+            await showOrHideCoroutine.task;
+        else
+            showOrHideCoroutine?.Stop();
         // The close hide runs only if not already hidden, and it does not deactivate the object.
         if (hideWhenClose && !hiding)
             await (showOrHideCoroutine = CoroutineStarter.Start(OnHideInCloseProcess));

@@ -91,6 +91,8 @@ namespace alviRa.Unity.Modules.UI
             uiCamera                                                = cameraGameObject.AddComponent<Camera>();
             // The camera renders only the UI layer, matching the canvas layer set above.
             uiCamera.cullingMask                              = 1 << LayerMask.NameToLayer("UI");
+            // Clears depth only, so the interface is drawn over what the scene cameras drew.
+            uiCamera.clearFlags                               = CameraClearFlags.Depth;
             uiCamera.orthographic                             = true;
             uiCamera.orthographicSize                         = 5.4f;
             // Assigning the camera is what lets screen-space-camera mode place and raycast the

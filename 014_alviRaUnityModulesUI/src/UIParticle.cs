@@ -101,6 +101,16 @@ namespace alviRa.Unity.Modules.UI
         }
 
         /// <summary>
+        /// The baked mesh is made for this instance alone, so it goes with it; at once, as this also
+        /// runs in the editor.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            DestroyImmediate(particleMesh);
+            base.OnDestroy();
+        }
+
+        /// <summary>
         /// Geometry comes only from UpdateMesh. Skipping the base rebuild keeps it from replacing
         /// the baked mesh.
         /// </summary>

@@ -54,6 +54,7 @@ namespace Tests.UI
             Frames.Run(1);
             Transform t = panel.transform;
             var circle = t.Find("Circle").GetComponent<CircularImage>();
+            Material circleOwn = circle.material;
             Assert.Same(Shader.Find(CircularImage.shaderName), circle.material.shader);
             Assert.Equal((0.25f, 0.5f), (circle.material.GetFloat(ID("softness")), circle.material.GetFloat(ID("hollowness"))));
             Assert.Equal(0.75f, t.Find("RawCircle").GetComponent<CircularRawImage>().material.GetFloat(ID("softness")));
@@ -80,7 +81,13 @@ namespace Tests.UI
             round.rectTransform.sizeDelta = new Vector2(300, 100);
             Frames.Run(1);
             Assert.Equal(3f, round.material.GetFloat(ID("aspect")));
+
+            // The hidden materials go with their images.
+            var own = new[] { circleOwn, t.Find("RawCircle").GetComponent<CircularRawImage>().material, fade.material, mask.material, rawMask.material, round.material };
             Wait(panel.Close());
+            Frames.Run(1);
+            Assert.All(own, material => Assert.False(material));
+            Assert.True(assigned);
         }
 
         [Fact]
@@ -108,7 +115,10 @@ namespace Tests.UI
             Near(new Vector2(50f, 50f), vertices[2]);
             particle.enabled = false;
             Assert.True(renderer.enabled);
+            Mesh mesh = particle.canvasRenderer.GetMesh();
             Wait(panel.Close());
+            Frames.Run(1);
+            Assert.False(mesh);
         }
     }
 }
