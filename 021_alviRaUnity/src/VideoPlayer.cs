@@ -15,6 +15,10 @@ namespace alviRa.Unity
 		private Coroutine waitCoroutine;
 		
 		private UnityEngine.Video.VideoPlayer videoPlayer;
+		/// <summary>
+		/// Kept so a player rebuilt after Release uses the mode asked for at construction.
+		/// </summary>
+		private UnityEngine.Video.VideoTimeUpdateMode? videoTimeUpdateMode;
 
 		public VideoPlayer() { }
 
@@ -22,6 +26,7 @@ namespace alviRa.Unity
 		{
 			TryInitialize();
 			videoPlayer.timeUpdateMode = videoTimeUpdateMode;
+			this.videoTimeUpdateMode = videoTimeUpdateMode;
 		}
 		
 		
@@ -87,6 +92,8 @@ namespace alviRa.Unity
 			videoPlayer.playOnAwake = false;
 			videoPlayer.targetCamera = _videoCamera;
 			videoPlayer.loopPointReached += _ => playCompleted = true;
+			if (videoTimeUpdateMode.HasValue)
+				videoPlayer.timeUpdateMode = videoTimeUpdateMode.Value;
 		}
 
 		private Camera GetVideoCamera()

@@ -77,11 +77,13 @@ namespace alviRa.Unity.ResourceManagement
         }
 
         /// <summary>
-        /// Pooled copies are not destroyed here; only the prefab handle is released.
+        /// The copies waiting in the pool are destroyed and the prefab handle is released; copies in
+        /// use stay.
         /// </summary>
         public void Release()
         {
 
+            foreach(var duplication in stack) GameObject.Destroy(duplication);
             stack.Clear();
             stack = null;
 

@@ -20,8 +20,8 @@ namespace alviRa.Unity.ResourceManagement
         /// </summary>
         private static readonly Dictionary<string, GameObjectPool> multitonGameObjectDictionary = new Dictionary<string, GameObjectPool>();
         /// <summary>
-        /// Guards against a second manifest load running at the same time; it is not reset if a
-        /// load throws, so later calls keep failing.
+        /// Guards against a second manifest load running at the same time; it is reset when a load
+        /// ends, also by an exception.
         /// </summary>
         private static bool loading;
 
@@ -33,120 +33,129 @@ namespace alviRa.Unity.ResourceManagement
 
             loading = true;
 
-            foreach(var resourceEntry in resourceManifest)
+            try
             {
 
-                if(resourceEntry.empty) continue;
-
-                var path = resourceEntry.path;
-
-                switch(resourceEntry.resourceType)
+                foreach(var resourceEntry in resourceManifest)
                 {
 
-                    case ResourceType.Asset:
+                    if(resourceEntry.empty) continue;
 
-                        // An address already loaded by an earlier manifest is kept, not loaded
-                        // twice.
-                        if(assetDictionary.ContainsKey(path)) continue;
+                    var path = resourceEntry.path;
 
-                        var asyncOperationForAsset = Addressables.LoadAssetAsync<Object>(path);
+                    switch(resourceEntry.resourceType)
+                    {
 
-                        var usset = await asyncOperationForAsset.Task;
+                        case ResourceType.Asset:
 
-                        // UnityEngine.Object's bool operator treats a null or destroyed result as
-                        // false, so a bad address is logged and skipped rather than stored.
-                        if(!usset)
-                        {
+                            // An address already loaded by an earlier manifest is kept, not loaded
+                            // twice.
+                            if(assetDictionary.ContainsKey(path)) continue;
 
-                            Debug.LogWarning("Resource.LoadResourceManifest: 无效的资产路径 " + path);
+                            var asyncOperationForAsset = Addressables.LoadAssetAsync<Object>(path);
 
-                            continue;
+                            var usset = await asyncOperationForAsset.Task;
 
-                        }
+                            // UnityEngine.Object's bool operator treats a null or destroyed result as
+                            // false, so a bad address is logged and skipped rather than stored.
+                            if(!usset)
+                            {
 
-                        assetDictionary.Add(path, new AssetReference(usset));
+                                Debug.LogWarning("Resource.LoadResourceManifest: 无效的资产路径 " + path);
 
-                        break;
+                                continue;
 
-                    case ResourceType.SingletonGameObject:
+                            }
 
-                        if(singletonGameObjectDictionary.ContainsKey(path)) continue;
-
-                        // Instantiated with no parent and trackHandle true, so
-                        // Addressables.ReleaseInstance can later free the instance.
-                        var asyncOperationForSingleton = Addressables.InstantiateAsync(path, null, false, true);
-
-                        // Deactivated as soon as instantiation completes, so the singleton stays
-                        // hidden until GetSingletonGameObject activates it.
-                        asyncOperationForSingleton.Completed += (handle) =>
-                        {
-
-                            if(handle.Result == null) return;
-
-                            handle.Result.SetActive(false);
-
-                        };
-
-                        var singleton = await asyncOperationForSingleton.Task;
-
-                        if(!singleton)
-                        {
-
-                            Debug.LogWarning("Resource.LoadResourceManifest: 无效的游戏对象(单例)路径 " + path);
-
-                            continue;
-
-                        }
-
-                        // The flag makes Resource.Destroy hide this object instead of destroying
-                        // it.
-                        var rofForSingleton = singleton.AddComponent<ResourceObjectFlag>();
-
-                        rofForSingleton.hideFlags = HideFlags.HideInInspector;
-
-                        rofForSingleton.isSingleton = true;
-
-                        singletonGameObjectDictionary.Add(path, singleton);
-
-                        break;
-
-                    case ResourceType.MultitonGameObject:
-
-                        // An already loaded pool only grows to the new count; it never shrinks.
-                        if(multitonGameObjectDictionary.TryGetValue(path, out var multiton))
-                        {
-
-                            multiton.Update(resourceEntry.count);
+                            assetDictionary.Add(path, new AssetReference(usset));
 
                             break;
 
-                        }
+                        case ResourceType.SingletonGameObject:
 
-                        // The prefab itself is loaded, not instantiated; the pool clones it and
-                        // releases it on Release.
-                        var asyncOperationForMultiton = Addressables.LoadAssetAsync<GameObject>(path);
+                            if(singletonGameObjectDictionary.ContainsKey(path)) continue;
 
-                        var original = await asyncOperationForMultiton.Task;
+                            // Instantiated with no parent and trackHandle true, so
+                            // Addressables.ReleaseInstance can later free the instance.
+                            var asyncOperationForSingleton = Addressables.InstantiateAsync(path, null, false, true);
 
-                        if(!original)
-                        {
+                            // Deactivated as soon as instantiation completes, so the singleton stays
+                            // hidden until GetSingletonGameObject activates it.
+                            asyncOperationForSingleton.Completed += (handle) =>
+                            {
 
-                            Debug.LogWarning("Resource.LoadResourceManifest: 无效的游戏对象路径 " + path);
+                                if(handle.Result == null) return;
 
-                            continue;
+                                handle.Result.SetActive(false);
 
-                        }
+                            };
 
-                        multitonGameObjectDictionary.Add(path, new GameObjectPool(original, resourceEntry.count));
+                            var singleton = await asyncOperationForSingleton.Task;
 
-                        break;
+                            if(!singleton)
+                            {
+
+                                Debug.LogWarning("Resource.LoadResourceManifest: 无效的游戏对象(单例)路径 " + path);
+
+                                continue;
+
+                            }
+
+                            // The flag makes Resource.Destroy hide this object instead of destroying
+                            // it.
+                            var rofForSingleton = singleton.AddComponent<ResourceObjectFlag>();
+
+                            rofForSingleton.hideFlags = HideFlags.HideInInspector;
+
+                            rofForSingleton.isSingleton = true;
+
+                            singletonGameObjectDictionary.Add(path, singleton);
+
+                            break;
+
+                        case ResourceType.MultitonGameObject:
+
+                            // An already loaded pool only grows to the new count; it never shrinks.
+                            if(multitonGameObjectDictionary.TryGetValue(path, out var multiton))
+                            {
+
+                                multiton.Update(resourceEntry.count);
+
+                                break;
+
+                            }
+
+                            // The prefab itself is loaded, not instantiated; the pool clones it and
+                            // releases it on Release.
+                            var asyncOperationForMultiton = Addressables.LoadAssetAsync<GameObject>(path);
+
+                            var original = await asyncOperationForMultiton.Task;
+
+                            if(!original)
+                            {
+
+                                Debug.LogWarning("Resource.LoadResourceManifest: 无效的游戏对象路径 " + path);
+
+                                continue;
+
+                            }
+
+                            multitonGameObjectDictionary.Add(path, new GameObjectPool(original, resourceEntry.count));
+
+                            break;
+
+                    }
 
                 }
 
             }
+            finally
+            {
 
-            // Reached only if no entry throws.
-            loading = false;
+                // Also when an entry throws, so a later manifest load is not refused.
+                loading = false;
+
+            }
 
         }
 
