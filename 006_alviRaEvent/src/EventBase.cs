@@ -11,6 +11,7 @@ namespace alviRa.Event
         protected readonly List<T> onceEventList = new();
         protected readonly List<T> waitForRemoveList = new();
         protected readonly List<T> permanentEventList = new();
+        private readonly List<T> waitForAddOnceList = new();
         
         private bool invoking;
 
@@ -34,8 +35,16 @@ namespace alviRa.Event
             permanentEventList.Remove(callback);
         }
 
+        /// <summary>
+        /// While invoking, the handler waits for the next invoke, since this one has passed it.
+        /// </summary>
         public void RegisterOnce(T callback)
         {
+            if (invoking)
+            {
+                waitForAddOnceList.Add(callback);
+                return;
+            }
             onceEventList.Add(callback);
         }
 
@@ -48,15 +57,17 @@ namespace alviRa.Event
         {
             invoking = false;
             // Once-handlers are discarded after every invocation, whether or not anyone
-            // unregistered them.
+            // unregistered them; those registered during it wait for the next.
             onceEventList.Clear();
+            onceEventList.AddRange(waitForAddOnceList);
+            waitForAddOnceList.Clear();
             if (waitForRemoveList.Count == 0)
             {
                 return;
             }
-            // Only the permanent list needs this, because the once list was just emptied.
             foreach (T callback in waitForRemoveList)
             {
+                onceEventList.Remove(callback);
                 permanentEventList.Remove(callback);
             }
             waitForRemoveList.Clear();

@@ -15,12 +15,14 @@ namespace Tests.Event
             var e = new alviRa.Event.Event<int>();
             e += x => calls.Add("A" + x);
             e += x => calls.Add("B" + x);
-            e.RegisterOnce(x => calls.Add("once" + x));
+            // A once-handler registered during an invoke runs on the next one.
+            e.RegisterOnce(x => { calls.Add("once" + x); e.RegisterOnce(y => calls.Add("later" + y)); });
 
             e.Invoke(1);
             e.Invoke(2);
+            e.Invoke(3);
 
-            Assert.Equal(new[] { "once1", "B1", "A1", "B2", "A2" }, calls);
+            Assert.Equal(new[] { "once1", "B1", "A1", "later2", "B2", "A2", "B3", "A3" }, calls);
         }
 
         [Fact]
