@@ -12,10 +12,17 @@ namespace alviRa.Unity.Serialization
     internal static class WinMLForUnity
     {
         /// <summary>
-        /// One builder is shared by every serialization function here. Each function empties it
-        /// first and copies the result out with ToString before returning.
+        /// One builder per thread is shared by every serialization function here, so serializers
+        /// running on other threads do not mix their text. Each function empties it first and copies
+        /// the result out with ToString before returning.
         /// </summary>
-        private static readonly StringBuilder stringBuilder = new StringBuilder(24);
+        [ThreadStatic] private static StringBuilder stringBuilder;
+
+        /// <summary>
+        /// Numbers are written and read in the invariant culture, so a decimal comma never meets the
+        /// field separator and the text reads the same on every machine.
+        /// </summary>
+        private static readonly CultureInfo culture = CultureInfo.InvariantCulture;
 
         public static void AddToSerializer(WinMLSerializer winMLSerializer)
         {
@@ -38,10 +45,10 @@ namespace alviRa.Unity.Serialization
         /// </summary>
         public static string Vector2IntSerializationFunction(Vector2Int vector2Int)
         {
-            stringBuilder.Length = 0;
-            stringBuilder.Append(vector2Int.x);
+            (stringBuilder ??= new StringBuilder(24)).Length = 0;
+            stringBuilder.Append(vector2Int.x.ToString(culture));
             stringBuilder.Append(',');
-            stringBuilder.Append(vector2Int.y);
+            stringBuilder.Append(vector2Int.y.ToString(culture));
             
             return stringBuilder.ToString();
         }
@@ -55,8 +62,8 @@ namespace alviRa.Unity.Serialization
             SplitOnce(text.AsSpan(), ',', out var xText, out var yText);
             
             return new Vector2Int(
-                int.Parse(xText, NumberStyles.Integer),
-                int.Parse(yText, NumberStyles.Integer)
+                int.Parse(xText, NumberStyles.Integer, culture),
+                int.Parse(yText, NumberStyles.Integer, culture)
             );
         }
         #endregion
@@ -67,14 +74,14 @@ namespace alviRa.Unity.Serialization
         /// </summary>
         public static string RectSerializationFunction(Rect rect)
         {
-            stringBuilder.Length = 0;
-            stringBuilder.Append(rect.x);
+            (stringBuilder ??= new StringBuilder(24)).Length = 0;
+            stringBuilder.Append(rect.x.ToString(culture));
             stringBuilder.Append(',');
-            stringBuilder.Append(rect.y);
+            stringBuilder.Append(rect.y.ToString(culture));
             stringBuilder.Append(',');
-            stringBuilder.Append(rect.width);
+            stringBuilder.Append(rect.width.ToString(culture));
             stringBuilder.Append(',');
-            stringBuilder.Append(rect.height);
+            stringBuilder.Append(rect.height.ToString(culture));
 
             return stringBuilder.ToString();
         }
@@ -90,10 +97,10 @@ namespace alviRa.Unity.Serialization
             SplitOnce(remainingText, ',', out var widthText, out var heightText);
 
             return new Rect(
-                float.Parse(xText, NumberStyles.Float | NumberStyles.AllowThousands),
-                float.Parse(yText, NumberStyles.Float | NumberStyles.AllowThousands),
-                float.Parse(widthText, NumberStyles.Float | NumberStyles.AllowThousands),
-                float.Parse(heightText, NumberStyles.Float | NumberStyles.AllowThousands)
+                float.Parse(xText, NumberStyles.Float | NumberStyles.AllowThousands, culture),
+                float.Parse(yText, NumberStyles.Float | NumberStyles.AllowThousands, culture),
+                float.Parse(widthText, NumberStyles.Float | NumberStyles.AllowThousands, culture),
+                float.Parse(heightText, NumberStyles.Float | NumberStyles.AllowThousands, culture)
             );
         }
         #endregion
@@ -104,7 +111,7 @@ namespace alviRa.Unity.Serialization
         /// </summary>
         public static string AnimationCurveSerializationFunction(AnimationCurve animationCurve)
         {
-            stringBuilder.Length = 0;
+            (stringBuilder ??= new StringBuilder(24)).Length = 0;
             Keyframe[] keyframes = animationCurve.keys;
             int length = keyframes.Length;
 
@@ -115,17 +122,17 @@ namespace alviRa.Unity.Serialization
                 for (int i = 0; i < length; i++)
                 {
                     Keyframe keyframe = keyframes[i];
-                    stringBuilder.Append(keyframe.time);
+                    stringBuilder.Append(keyframe.time.ToString(culture));
                     stringBuilder.Append(',');
-                    stringBuilder.Append(keyframe.value);
+                    stringBuilder.Append(keyframe.value.ToString(culture));
                     stringBuilder.Append(',');
-                    stringBuilder.Append(keyframe.inTangent);
+                    stringBuilder.Append(keyframe.inTangent.ToString(culture));
                     stringBuilder.Append(',');
-                    stringBuilder.Append(keyframe.outTangent);
+                    stringBuilder.Append(keyframe.outTangent.ToString(culture));
                     stringBuilder.Append(',');
-                    stringBuilder.Append(keyframe.inWeight);
+                    stringBuilder.Append(keyframe.inWeight.ToString(culture));
                     stringBuilder.Append(',');
-                    stringBuilder.Append(keyframe.outWeight);
+                    stringBuilder.Append(keyframe.outWeight.ToString(culture));
                     stringBuilder.Append(',');
                     stringBuilder.Append(keyframe.weightedMode);
                     stringBuilder.Append('|');
@@ -175,12 +182,12 @@ namespace alviRa.Unity.Serialization
                 SplitOnce(data, ',', out var outWeightText, out var weightedModeText);
                 
                 var keyframe = new Keyframe(
-                    float.Parse(timeText, NumberStyles.Float | NumberStyles.AllowThousands),
-                    float.Parse(valueText, NumberStyles.Float | NumberStyles.AllowThousands),
-                    float.Parse(inTangentText, NumberStyles.Float | NumberStyles.AllowThousands),
-                    float.Parse(outTangentText, NumberStyles.Float | NumberStyles.AllowThousands),
-                    float.Parse(inWeightText, NumberStyles.Float | NumberStyles.AllowThousands),
-                    float.Parse(outWeightText, NumberStyles.Float | NumberStyles.AllowThousands)
+                    float.Parse(timeText, NumberStyles.Float | NumberStyles.AllowThousands, culture),
+                    float.Parse(valueText, NumberStyles.Float | NumberStyles.AllowThousands, culture),
+                    float.Parse(inTangentText, NumberStyles.Float | NumberStyles.AllowThousands, culture),
+                    float.Parse(outTangentText, NumberStyles.Float | NumberStyles.AllowThousands, culture),
+                    float.Parse(inWeightText, NumberStyles.Float | NumberStyles.AllowThousands, culture),
+                    float.Parse(outWeightText, NumberStyles.Float | NumberStyles.AllowThousands, culture)
                 )
                 {
                     weightedMode = (WeightedMode)Enum.Parse(typeof(WeightedMode), weightedModeText.ToString())

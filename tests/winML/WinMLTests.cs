@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using alviRa.Sequencing.Process;
@@ -153,6 +154,18 @@ namespace Tests.WinML
             var deserializer = new Deserializer();
             deserializer.AddCustomDeserializationFunction(ReadMoney);
             await RoundTrips<UnityGraph>(serializer, deserializer, path);
+
+            // A culture whose decimal separator is a comma writes the same text.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                await RoundTrips<UnityGraph>(serializer, deserializer, path);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         static Money ReadMoney(string text) => new Money { cents = int.Parse(text.Split(',')[0]), currency = text.Split(',')[1] };
