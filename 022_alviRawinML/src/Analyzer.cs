@@ -9,7 +9,7 @@ namespace alviRa.winML{
         private const int defaultStringTextLength = 128;
         private int currentObjectID;
         private readonly StringBuilder stringBuilder = new StringBuilder(defaultStringTextLength);
-        private readonly Dictionary<object, int> objectDictionary = new Dictionary<object, int>();
+        private readonly Dictionary<object, int> objectDictionary = new Dictionary<object, int>(new ReferenceComparer());
 
         private readonly Dictionary<Type, Func<object, string>> baseAnalyticalDictionary = 
             new Dictionary<Type, Func<object, string>>(7);
@@ -84,6 +84,12 @@ namespace alviRa.winML{
                 return;
             }
 
+            // byte, short, char, decimal 等没有winML数据的基本类型, 按结构体分析会丢失其值
+            if (objType.IsPrimitive || objType == typeof(decimal)){
+                throw new Exception($"{nameof(WinMLSerializer)}.{nameof(RecursiveAnalyze)}: " +
+                    $"不支持类型 {objType.FullName}");
+            }
+
             // 再调用实例解析方法
             if (objType.IsValueType){
                 if (objType.IsGenericType){
@@ -141,6 +147,12 @@ namespace alviRa.winML{
 
                 AnalyzeGenericReferenceObject(obj, objType);
                 return;
+            }
+
+            // 与反序列化一致, 不支持数组 (按对象分析会丢失其元素)
+            if (obj != null && objType.IsArray){
+                throw new Exception($"{nameof(WinMLSerializer)}.{nameof(RecursiveAnalyze)}: " +
+                    $"不支持数组, 请改用List<T>");
             }
 
             // 再调用实例解析方法
@@ -242,9 +254,8 @@ namespace alviRa.winML{
             
             int fixedMemberCount = 0;
             // 获取变量
-            var fieldInfos = 
-                objType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-            for (int i = 0; i < fieldInfos.Length; i++){
+            var fieldInfos = GetInstanceFields(objType);
+            for (int i = 0; i < fieldInfos.Count; i++){
                 var fieldInfo = fieldInfos[i];
                 
                 // 分析默认可分析字段
@@ -469,5 +480,24 @@ namespace alviRa.winML{
             AnalyzeObject(obj, objType);
         }
         #endregion
+
+        /// <summary>
+        /// 获取类型及其所有基类中声明的实例字段 (基类的私有字段不会由派生类型返回)
+        /// </summary>
+        internal static List<FieldInfo> GetInstanceFields(Type type){
+            var fieldInfos = new List<FieldInfo>();
+            for (; type != null; type = type.BaseType){
+                fieldInfos.AddRange(type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly));
+            }
+            return fieldInfos;
+        }
+
+        /// <summary>
+        /// 按实例而不是按Equals比较, 值相等的两个实例 (如record) 仍是两个对象
+        /// </summary>
+        private class ReferenceComparer : IEqualityComparer<object>{
+            public new bool Equals(object x, object y) => ReferenceEquals(x, y);
+            public int GetHashCode(object obj) => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
+        }
     }
 }

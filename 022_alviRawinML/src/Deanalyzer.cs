@@ -43,9 +43,10 @@ namespace alviRa.winML{
         static Deanalyzer(){
             // 获取当前应用程序域下的所有程序集
             assemblyList = AppDomain.CurrentDomain.GetAssemblies().ToList();
+            // 程序集可能在任意线程加载, 包括查找类型时, 因此加锁添加, 查找时遍历副本
             AppDomain.CurrentDomain.AssemblyLoad +=
                 (_, assemblyLoadEventArgs) => { 
-                    assemblyList.Add(assemblyLoadEventArgs.LoadedAssembly);
+                    lock (assemblyList) assemblyList.Add(assemblyLoadEventArgs.LoadedAssembly);
                 };
             
             // 基本值类型解析方法
@@ -189,6 +190,18 @@ namespace alviRa.winML{
 
         #region Utility
         /// <summary>
+        /// 从类型及其基类中查找实例字段 (基类的私有字段不会由派生类型返回)
+        /// </summary>
+        private static FieldInfo GetInstanceField(Type type, string name){
+            for (; type != null; type = type.BaseType){
+                var fieldInfo = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (fieldInfo != null)
+                    return fieldInfo;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// 创建实例
         /// </summary>
         private static object CreateObject(Type objectType, out bool constructed){
@@ -314,7 +327,9 @@ namespace alviRa.winML{
         /// 从当前应用程序域下获取类型
         /// </summary>
         private Type GetTypeFromAppDomain(string typeQualifiedName){
-            foreach (var assembly in assemblyList){
+            Assembly[] assemblies;
+            lock (assemblyList) assemblies = assemblyList.ToArray();
+            foreach (var assembly in assemblies){
                 Type type = assembly.GetType(typeQualifiedName);
                 if (type != null){
                     typeDictionary.Add(typeQualifiedName, type);
@@ -411,7 +426,7 @@ namespace alviRa.winML{
             if (constructed){ // constructed object
                 foreach (var pair in objectData){
                     var value = pair.Value;
-                    var fieldInfo = objType.GetField(pair.Key, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                    var fieldInfo = GetInstanceField(objType, pair.Key);
                     
                     // if field name equals
                     if (fieldInfo != null){
@@ -459,7 +474,7 @@ namespace alviRa.winML{
                 }
             } else{ // unconstructed object
                 foreach (var pair in objectData){
-                    var fieldInfo = objType.GetField(pair.Key, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                    var fieldInfo = GetInstanceField(objType, pair.Key);
 
                     // if field name equals
                     if (fieldInfo != null){

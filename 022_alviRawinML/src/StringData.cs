@@ -14,10 +14,10 @@ namespace alviRa.winML
         public sealed override DataType type => DataType.String;
 
         /// <summary>
-        /// A single shared builder for all calls, so concurrent ToString calls from different
-        /// threads can mix their output.
+        /// One builder per thread, shared by that thread's calls, so ToString calls on different
+        /// threads do not mix their output.
         /// </summary>
-        private static readonly StringBuilder stringBuilder = new StringBuilder(128);
+        [System.ThreadStatic] private static StringBuilder stringBuilder;
 
         /// <summary>
         /// Null becomes the bare literal null, without quotes, so it differs from the quoted string
@@ -30,7 +30,7 @@ namespace alviRa.winML
             {
                 return "null";
             }
-            stringBuilder.Append('"');
+            (stringBuilder ??= new StringBuilder(128)).Append('"');
             var valueString = value.ToString();
             for (int i = 0; i < valueString.Length; i++)
             {

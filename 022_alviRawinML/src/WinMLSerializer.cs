@@ -24,7 +24,7 @@ namespace alviRa.winML
         {
             result.Clear();
             var serializerObjectType = serializerObject.GetType();
-            var fields = serializerObjectType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            var fields = Analyzer.GetInstanceFields(serializerObjectType);
             foreach (var field in fields)
             {
                 // Private fields are skipped unless they opt in with the attribute.
@@ -84,11 +84,16 @@ namespace alviRa.winML
                 throw new MultithreadingNotSupportedException("[WinMLSerializer.Serialize] 正在序列化中, 不能重复调用!");
             }
             serializing = true;
-            // If AnalyzeObject throws, serializing stays true and every later call on this
-            // instance throws.
-            var result = analyzer.AnalyzeObject(serializerObject);
-            serializing = false;
-            return result;
+            // Cleared in finally, so an object that AnalyzeObject cannot handle does not leave the
+            // instance locked.
+            try
+            {
+                return analyzer.AnalyzeObject(serializerObject);
+            }
+            finally
+            {
+                serializing = false;
+            }
         }
         public void Serialize(object serializerObject, string savePath) => WriteToFile(Serialize(serializerObject), savePath);
         /// <summary>

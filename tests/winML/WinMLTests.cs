@@ -16,6 +16,7 @@ namespace Tests.WinML
     public class Box<T> { public T v; }
     public class Money { public int cents; public string currency; }
     public class Node { public string name; public Node child; public Node(string name) => this.name = name; }
+    public record Pair { public int a; }
 
     public class Graph
     {
@@ -33,6 +34,8 @@ namespace Tests.WinML
         public List<object> mixed;
         public object nestedGeneric, box;
         [WinMLSerializable] private int hidden;
+        [WinMLSerializable] private string secret;
+        public Pair pair, equalPair;
         [WinMLSerializable] public int prop { get => hidden; set => hidden = value; }
 
         public virtual void Fill()
@@ -43,7 +46,8 @@ namespace Tests.WinML
             this.shared = shared;
             nested = new Node("outer") { child = new Node("inner") { child = shared } };
             nodes = new List<Node> { shared, null };
-            (some, pt, prop) = (5, new Pt { x = 3, y = -4 }, 42);
+            (some, pt, prop, secret) = (5, new Pt { x = 3, y = -4 }, 42, "kept");
+            (pair, equalPair) = (new Pair { a = 1 }, new Pair { a = 1 });
             money = moneyAgain = new Money { cents = 1250, currency = "EUR" };
             mixed = new List<object> { 1, 2L, 3f, "x", Flags.B, null };
             nestedGeneric = new Dictionary<string, List<int>> { ["k"] = new List<int> { 9 } };
@@ -58,6 +62,10 @@ namespace Tests.WinML
             e.Fill();
             Assert.Equal((e.i, e.l, e.f, e.d, e.b, e.s, e.flags, e.some, e.none, e.pt, e.prop),
                 (i, l, f, d, b, s, flags, some, none, pt, prop));
+            // A private field of a base class is kept; equal instances stay two.
+            Assert.Equal("kept", secret);
+            Assert.Equal(pair, equalPair);
+            Assert.NotSame(pair, equalPair);
             Assert.Null(nothing);
             Assert.Equal(e.ints, ints);
             Assert.Same(ints, intsAgain);
@@ -225,6 +233,12 @@ lines"",
             var serializer = new WinMLSerializer();
             serializer.AddSerializationFunction<Money>(m => serializer.Serialize(m.cents));
             Assert.Throws<MultithreadingNotSupportedException>(() => serializer.Serialize(new Money()));
+
+            // What has no winML form fails instead of being written empty, and each failure leaves the
+            // serializer usable.
+            Assert.Throws<System.Exception>(() => serializer.Serialize(new Box<int[]> { v = new[] { 1 } }));
+            Assert.Throws<System.Exception>(() => serializer.Serialize(new Box<byte> { v = 7 }));
+            Assert.Equal("5", serializer.Serialize(5));
         }
     }
 }
