@@ -39,6 +39,17 @@ namespace Tests.Tween
             typewriter.Start("<b>x</i>");
             Frames.Until(() => completed, 5f, frame);
             Assert.Equal(new[] { "<", "<b", "<b>", "<b>x", "<b>x<", "<b>x</", "<b>x</i", "<b>x</i>" }, tokens);
+
+            // Starting again during a run stops it: only the new run's strings follow, and it completes once.
+            tokens.Clear();
+            int completions = 0;
+            typewriter.onCompleted += () => completions++;
+            typewriter.Start("abc");
+            Frames.Run(1, frame);
+            typewriter.Start("xy");
+            Frames.Run(12, frame);
+            Assert.Equal(new[] { "a", "x", "xy" }, tokens);
+            Assert.Equal(1, completions);
         }
 
         [Fact]
@@ -80,6 +91,10 @@ namespace Tests.Tween
             typewriter.Start();
             Frames.Run(1, frame);
             Assert.Equal("again", text.text);
+
+            // Started on another component, it leaves the first one's text shown.
+            typewriter.Start(NewText(), "b");
+            Assert.Equal(1f, text.color.a);
         }
 
         [Fact]
@@ -113,6 +128,12 @@ namespace Tests.Tween
             Assert.False(run.running);
             Assert.Equal(1f, text.color.a);
             Assert.All(Alphas(text), a => Assert.Equal(255, a));
+
+            // Started on another component during a run, it leaves the first one's text shown.
+            typewriter.Start("xy");
+            Frames.Run(1, frame);
+            typewriter.Start(NewText(), "zw", 0.1f, 1f);
+            Assert.Equal(1f, text.color.a);
         }
     }
 }

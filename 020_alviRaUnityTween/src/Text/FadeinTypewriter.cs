@@ -84,6 +84,8 @@ namespace alviRa.Unity.Tween.Text
     /// <param name="text">文字内容</param>
     public Coroutine Start(TextMeshProUGUI textMeshProUGUI, string text, float fadeinRangePercentage, float singleLineFadeinDuration)
     {
+      // A run on the component being replaced is stopped there, so that text is shown again.
+      Stop();
       this.textMeshProUGUI = textMeshProUGUI;
       return Start(text, fadeinRangePercentage, singleLineFadeinDuration);
     }
@@ -142,12 +144,13 @@ namespace alviRa.Unity.Tween.Text
       {
         // Running sum of line lengths: lines of length 100, 80 and 60 give offsets 0, 100 and 180,
         // with a total of 240.
+        // Only the first lineCount entries belong to this text; the array may be longer.
         var lineInfos = internalData.textInfo.lineInfo;
         internalData.accumulateWidthLUT = new List<float>(lineInfos.Length);
-        foreach (var lineInfo in lineInfos)
+        for (int i = 0; i < internalData.textInfo.lineCount; i++)
         {
           internalData.accumulateWidthLUT.Add(totalMeshMaxX);
-          totalMeshMaxX += lineInfo.length;
+          totalMeshMaxX += lineInfos[i].length;
         }
       }
 

@@ -104,11 +104,14 @@ namespace alviRa.Unity.Tween.Text
     }
     public Coroutine Start(TextMeshProUGUI textMeshProUGUI, string text)
     {
+      // A run on the component being replaced is stopped there, so that text shows its colour again.
+      Stop();
       this.textMeshProUGUI = textMeshProUGUI;
       return Start(text);
     }
     public Coroutine Start(TextMeshProUGUI textMeshProUGUI, string text, Color textColor)
     {
+      Stop();
       initialColor = textColor;
       return Start(textMeshProUGUI, text);
     }

@@ -128,6 +128,9 @@ namespace alviRa.Unity.Tween.Text
 
     public Coroutine Start()
     {
+      // A run still going is stopped first, so only one run sends onUpdate.
+      Stop();
+
       if (!enableRichText)
       {
         InitializeText();
@@ -141,7 +144,6 @@ namespace alviRa.Unity.Tween.Text
         }
       }
 
-      // No earlier coroutine is stopped, so two runs on one instance both send onUpdate calls.
       return coroutine = CoroutineStarter.Start(PlayProcess);
     }
 
@@ -266,8 +268,9 @@ namespace alviRa.Unity.Tween.Text
                 string endFlagString = text[index..j];
 
                 // A closing tag that does not match the innermost open tag fails the whole parse,
-                // and Start then falls back to plain per-character tokens.
-                switch (endFlagString)
+                // and Start then falls back to plain per-character tokens. Names are compared in
+                // lower case, as opening tags are.
+                switch (endFlagString.ToLower())
                 {
                   case "size":
                     if (curRichTextFlag.richTextType != RichTextFlag.RichTextType.Size)

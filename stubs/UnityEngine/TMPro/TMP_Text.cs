@@ -149,6 +149,7 @@ namespace TMPro
             m_textInfo.characterCount = characters.Count;
             m_textInfo.characterInfo = characters.ToArray();
             m_textInfo.lineInfo = lines.ToArray();
+            m_textInfo.lineCount = lines.Count;
             m_textInfo.meshInfo = new[] { new TMP_MeshInfo { colors32 = colors.ToArray() } };
             m_bounds = maxX < minX ? default : new Bounds(new Vector3((minX + maxX) / 2f, (minY + maxY) / 2f, 0f), new Vector3(maxX - minX, maxY - minY, 0f));
         }

@@ -7,6 +7,7 @@ namespace TMPro
     public partial class TMP_TextInfo
     {
         public int characterCount;
+        public int lineCount;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
         public TMP_LineInfo[] lineInfo = new TMP_LineInfo[0];
         public TMP_MeshInfo[] meshInfo = new TMP_MeshInfo[0];
