@@ -21,10 +21,11 @@ namespace alviRa.Event
             {
                 throw new Exception("Function.Invoke: 未注册任何事件");
             }
-            T result = func.Invoke();
+            Func<T> invoked = func;
+            T result = invoked.Invoke();
             // The slot is cleared only after the call returns, so a throwing once-function stays
-            // registered.
-            if (onceOnly)
+            // registered; a function registered during the call is kept.
+            if (onceOnly && func == invoked)
             {
                 Clear();
             }

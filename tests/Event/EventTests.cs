@@ -70,8 +70,10 @@ namespace Tests.Event
             f -= one;
             Assert.False(f.registered);
 
-            f.RegisterOnce(() => 2);
+            // A once provider registered during the call is the next one.
+            f.RegisterOnce(() => { f.RegisterOnce(() => 3); return 2; });
             Assert.Equal(2, f.Invoke());
+            Assert.Equal(3, f.Invoke());
             Assert.False(f.registered);
         }
     }
