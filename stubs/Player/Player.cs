@@ -53,7 +53,8 @@ public static class Player
     public static void Start()
     {
         StandIn.Install();
-        List<Assembly> assemblies = Directory.GetFiles(AppContext.BaseDirectory, "???_*.dll")
+        List<Assembly> assemblies = new[] { "alviRa.*.dll", "MemeWar.*.dll" }
+            .SelectMany(pattern => Directory.GetFiles(AppContext.BaseDirectory, pattern))
             .Select(dll => Assembly.Load(Path.GetFileNameWithoutExtension(dll))).Append(typeof(StandIn).Assembly).ToList();
         var methods =
             from assembly in assemblies

@@ -13,7 +13,7 @@ namespace Tests.Framework
     {
         /// <summary>
         /// Runtime.Initialize creates every Module of every loaded assembly, once per process, so it runs in a child
-        /// process (.probe/RuntimeProbe) that loads only 008 and a few modules and routines, and starts as Unity does.
+        /// process (.probe/RuntimeProbe) that loads only alviRa.Unity and a few modules and routines, and starts as Unity does.
         /// </summary>
         [Fact]
         public void BootCreatesModulesByPriorityThenAwaitsRoutinesInOrder()

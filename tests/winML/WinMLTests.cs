@@ -123,7 +123,7 @@ namespace Tests.WinML
         }
 
         /// <summary>
-        /// Text, file and async forms; serializer and deserializer are WinML's or 019's wrappers.
+        /// Text, file and async forms; serializer and deserializer are WinML's or alviRa.Unity.Serialization's wrappers.
         /// </summary>
         static async Task<string> RoundTrips<T>(dynamic serializer, dynamic deserializer, string path) where T : Graph, new()
         {

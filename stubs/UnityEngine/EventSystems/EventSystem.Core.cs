@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI event system classes: not the engine. Declared here only so 008's
+// Stand-in for Unity's UI event system classes: not the engine. Declared here only so
 // alviRa.Unity.EventSystem builds; their members live with the rest of the UI stand-in.
 namespace UnityEngine.EventSystems
 {
