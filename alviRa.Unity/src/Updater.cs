@@ -1,261 +1,201 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace alviRa.Unity
 {
     /// <summary>
-    /// Fires once when the accumulated time reaches zero, e.g. delay 0.5 with 0.2-second frames
-    /// fires on the third frame.
+    /// 运行时更新器，不要在被添加的函数内操作想要添加为更新函数的函数
     /// </summary>
-    internal class DelayCallFunction : Function
+    public static class Updater
     {
-        private float delay;
-        private readonly Action function;
-
-        internal DelayCallFunction(float delay, Action function)
-        {
-            this.delay = delay;
-            this.function = function;
-        }
-
-        internal override void Update(float deltaTime)
-        {
-            delay -= deltaTime;
-            // A delay of zero or less fires on the first frame the function runs.
-            if (delay > 0) return;
-            function?.Invoke();
-            // onCompleted must have a subscriber; DelayCallHandle always adds one, which queues
-            // the removal.
-            onCompleted.Invoke();
-        }
-
-        internal event Action onCompleted;
-    }
-
-    /// <summary>
-    /// State moves from WaitForAdd to Running to WaitForRemove to Removed and decides whether
-    /// Update runs.
-    /// </summary>
-    internal abstract class Function
-    {
-        public string name;
-
-        internal FunctionState functionState = FunctionState.WaitForAdd;
-
-        internal abstract void Update(float deltaTime);
-    }
-
-    internal class LateUpdateFunction : Function
-    {
-        private readonly Action<float> function;
-
-        internal LateUpdateFunction(Action<float> function)
-        {
-            this.function = function;
-        }
-
-        internal override void Update(float deltaTime)
-        {
-            function?.Invoke(deltaTime);
-        }
-    }
-
-    internal class RepeatCallFunction : Function
-    {
-        private float time;
-        private readonly float interval;
-        private readonly Action function;
-
-        public RepeatCallFunction(float interval, Action function)
-        {
-            this.interval = interval;
-            this.function = function;
-        }
-
-        internal override void Update(float deltaTime)
-        {
-            time += deltaTime;
-
-            // Fires at most once per frame and the leftover time is discarded, so calls drift
-            // late: interval 1 with 0.3-second frames fires every 1.2 seconds.
-            if (time < interval)
-            {
-                return;
-            }
-
-            time = 0f;
-            function?.Invoke();
-        }
-    }
-
-    internal class UpdateFunction : Function
-    {
-        private readonly Action<float> function;
-
-        internal UpdateFunction(Action<float> function)
-        {
-            this.function = function;
-        }
-
-        internal override void Update(float deltaTime)
-        {
-            function?.Invoke(deltaTime);
-        }
-    }
-
-    /// <summary>
-    /// Function 的更新器
-    /// </summary>
-    internal class FunctionUpdater : MonoBehaviour
-    {
-        private float deltaTime;
-
-        internal readonly List<UpdateFunction> updateFunctionList = new List<UpdateFunction>();
-        internal readonly List<UpdateFunction> waitAddUpdateFunctionList = new List<UpdateFunction>();
-        internal readonly List<UpdateFunction> waitRemoveUpdateFunctionList = new List<UpdateFunction>();
-
-        internal readonly List<LateUpdateFunction> lateUpdateFunctionList = new List<LateUpdateFunction>();
-        internal readonly List<LateUpdateFunction> waitAddLateUpdateFunctionList = new List<LateUpdateFunction>();
-        internal readonly List<LateUpdateFunction> waitRemoveLateUpdateFunctionList = new List<LateUpdateFunction>();
-
-        internal readonly List<DelayCallFunction> delayCallFunctionList = new List<DelayCallFunction>();
-        internal readonly List<DelayCallFunction> waitAddDelayCallFunctionList = new List<DelayCallFunction>();
-        internal readonly List<DelayCallFunction> waitRemoveDelayCallFunctionList = new List<DelayCallFunction>();
-
-        internal readonly List<RepeatCallFunction> repeatCallFunctionList = new List<RepeatCallFunction>();
-        internal readonly List<RepeatCallFunction> waitAddRepeatCallFunctionList = new List<RepeatCallFunction>();
-        internal readonly List<RepeatCallFunction> waitRemoveRepeatCallFunctionList = new List<RepeatCallFunction>();
-
-        private void Update()
-        {
-            deltaTime = Time.deltaTime;
-
-            // Delay calls tick before repeat calls, then per-frame updates, every frame.
-            RemoveDelayCallFunction();
-            AddDelayCallFunction();
-            UpdateDelayCallFunctionList();
-
-            RemoveRepeatCallFunction();
-            AddRepeatCallFunction();
-            UpdateRepeatCallFunctionList();
-
-            RemoveUpdateFunction();
-            AddUpdateFunction();
-            UpdateUpdateFunctionList();
-        }
+        /// <summary>
+        /// 用于执行更新器系统的MonoBehaviour
+        /// </summary>
+        private static readonly FunctionUpdater functionUpdater;
 
         /// <summary>
-        /// Late-update functions are kept separately and tick after every Update.
+        /// Runs on first use of Updater and must happen on the main thread, since it creates a
+        /// GameObject.
         /// </summary>
-        private void LateUpdate()
+        static Updater()
         {
-            RemoveLateUpdateFunction();
-            AddLateUpdateFunction();
-            UpdateLateUpdateFunctionList();
+            GameObject gameObject = new GameObject("Updater");
+            gameObject.hideFlags = HideFlags.HideInHierarchy;
+            functionUpdater = gameObject.AddComponent<FunctionUpdater>();
+            UnityEngine.Object.DontDestroyOnLoad(gameObject);
         }
 
 
-        private void AddUpdateFunction()
+        //Update
+
+        public static UpdateHandle AddUpdate(Action function)
         {
-            AddFunction(waitAddUpdateFunctionList, updateFunctionList);
+            // The wrapper drops the frame time.
+            return AddUpdate(_ => function());
         }
 
-        private void RemoveUpdateFunction()
+        public static UpdateHandle AddUpdate(Action<float> function)
         {
-            RemoveFunction(waitRemoveUpdateFunctionList, updateFunctionList);
+            return AddUpdateWithName(function, null);
         }
 
-        private void UpdateUpdateFunctionList()
+        public static UpdateHandle AddUpdateWithName(Action function, string name)
         {
-            UpdateFunction(updateFunctionList);
+            return AddUpdateWithName(_ => function(), name);
         }
 
-        private void AddLateUpdateFunction()
+        public static UpdateHandle AddUpdateWithName(Action<float> function, string name)
         {
-            AddFunction(waitAddLateUpdateFunctionList, lateUpdateFunctionList);
+            UpdateFunction updateFunction = new UpdateFunction(function);
+            updateFunction.name = name;
+            UpdateHandle handle = new UpdateHandle(updateFunction);
+            // Queued, so the function first runs on the next Update pass, not the current one.
+            functionUpdater.waitAddUpdateFunctionList.Add(updateFunction);
+            return handle;
         }
 
-        private void RemoveLateUpdateFunction()
+        public static UpdateHandle AddUpdate(Action<float> function, GameObject owner)
         {
-            RemoveFunction(waitRemoveLateUpdateFunctionList, lateUpdateFunctionList);
-        }
-
-        private void UpdateLateUpdateFunctionList()
-        {
-            UpdateFunction(lateUpdateFunctionList);
-        }
-
-        private void AddDelayCallFunction()
-        {
-            AddFunction(waitAddDelayCallFunctionList, delayCallFunctionList);
-        }
-
-        private void RemoveDelayCallFunction()
-        {
-            RemoveFunction(waitRemoveDelayCallFunctionList, delayCallFunctionList);
-        }
-
-        private void UpdateDelayCallFunctionList()
-        {
-            UpdateFunction(delayCallFunctionList);
-        }
-
-        private void AddRepeatCallFunction()
-        {
-            AddFunction(waitAddRepeatCallFunctionList, repeatCallFunctionList);
-        }
-
-        private void RemoveRepeatCallFunction()
-        {
-            RemoveFunction(waitRemoveRepeatCallFunctionList, repeatCallFunctionList);
-        }
-
-        private void UpdateRepeatCallFunctionList()
-        {
-            UpdateFunction(repeatCallFunctionList);
-        }
-
-        private void UpdateFunction<T>(List<T> runningFunctionList) where T : Function
-        {
-            // Adding from inside a callback only touches the wait lists, but a remove that runs
-            // synchronously during the loop changes state only, so the iteration stays valid.
-            foreach (T function in runningFunctionList)
+            // HandleOwner builds its list in Awake, which an inactive object has not run yet; a
+            // null owner throws instead of being checked here.
+            if (!owner.activeInHierarchy)
             {
-                // Skips entries already queued for removal, so a stopped function never runs again
-                // even before it leaves the list.
-                if (function.functionState == FunctionState.Running)
-                {
-                    function.Update(deltaTime);
-                }
-            }
-        }
-
-        private void AddFunction<T>(List<T> waitAddFunctionList, List<T> runningFunctionList) where T : Function
-        {
-            foreach (T function in waitAddFunctionList)
-            {
-                // 检查状态防止异步带来的竞争问题
-                if (function.functionState == FunctionState.WaitForAdd)
-                {
-                    function.functionState = FunctionState.Running;
-                    runningFunctionList.Add(function);
-                }
+                throw new Exception("[Updater.AddUpdate] 所有者必须处于完全激活状态才可以添加");
             }
 
-            waitAddFunctionList.Clear();
-        }
-
-        private void RemoveFunction<T>(List<T> waitRemoveFunctionList, List<T> runningFunctionList) where T : Function
-        {
-            foreach (T function in waitRemoveFunctionList)
+            //给这个游戏对象添加一个协程拥有者
+            if (!owner.TryGetComponent(out HandleOwner handleOwner))
             {
-                runningFunctionList.Remove(function);
-                // Removed is set even when the function never reached the running list.
-                function.functionState = FunctionState.Removed;
+                handleOwner = owner.AddComponent<HandleOwner>();
             }
 
-            waitRemoveFunctionList.Clear();
+            //添加一个更新处理器到这个拥有者中
+            UpdateHandle handle = AddUpdate(function);
+            // When the owner is destroyed the handle stops, removing the function.
+            handleOwner.AddHandle(handle);
+            return handle;
+        }
+
+        //LateUpdate
+
+        public static LateUpdateHandle AddLateUpdate(Action function)
+        {
+            return AddLateUpdate(_ => function());
+        }
+
+        public static LateUpdateHandle AddLateUpdate(Action<float> function)
+        {
+            LateUpdateFunction lateUpdateFunction = new LateUpdateFunction(function);
+            LateUpdateHandle handle = new LateUpdateHandle(lateUpdateFunction);
+            functionUpdater.waitAddLateUpdateFunctionList.Add(lateUpdateFunction);
+            return handle;
+        }
+
+        public static LateUpdateHandle AddLateUpdate(Action<float> function, GameObject owner)
+        {
+            if (!owner.activeInHierarchy)
+            {
+                throw new Exception("[Updater.AddLateUpdate] 所有者必须处于完全激活状态才可以添加");
+            }
+
+            //给这个游戏对象添加一个协程拥有者
+            if (!owner.TryGetComponent(out HandleOwner handleOwner))
+            {
+                handleOwner = owner.AddComponent<HandleOwner>();
+            }
+
+            //添加一个更新处理器到这个拥有者中
+            LateUpdateHandle handle = AddLateUpdate(function);
+            handleOwner.AddHandle(handle);
+            return handle;
+        }
+
+        //DelayCall
+
+        public static DelayCallHandle AddDelayCall(float delay, Action function)
+        {
+            // Timing starts in the first frame after the function is added.
+            DelayCallFunction delayCallFunction = new DelayCallFunction(delay, function);
+            DelayCallHandle handle = new DelayCallHandle(delayCallFunction);
+            functionUpdater.waitAddDelayCallFunctionList.Add(delayCallFunction);
+            return handle;
+        }
+
+        public static DelayCallHandle AddDelayCall(float delay, Action function, GameObject owner)
+        {
+            if (!owner.activeInHierarchy)
+            {
+                throw new Exception("Updater.AddDelayCall: 协程所有者必须处于完全激活状态才可以添加");
+            }
+
+            //给这个游戏对象添加一个协程拥有者
+            if (!owner.TryGetComponent(out HandleOwner handleOwner))
+            {
+                handleOwner = owner.AddComponent<HandleOwner>();
+            }
+
+            //添加一个更新处理器到这个拥有者中
+            DelayCallHandle handle = AddDelayCall(delay, function);
+            handleOwner.AddHandle(handle);
+            return handle;
+        }
+
+        //RepeatCall
+
+        public static RepeatCallHandle AddRepeatCall(float interval, Action function)
+        {
+            // Time starts at zero, so the first call comes one full interval after it is added.
+            RepeatCallFunction repeatCallFunction = new RepeatCallFunction(interval, function);
+            RepeatCallHandle handle = new RepeatCallHandle(repeatCallFunction);
+            functionUpdater.waitAddRepeatCallFunctionList.Add(repeatCallFunction);
+            return handle;
+        }
+
+        public static RepeatCallHandle AddRepeatCall(float interval, Action function, GameObject owner)
+        {
+            if (!owner.activeInHierarchy)
+            {
+                throw new Exception("Updater.AddRepeatCall: 协程所有者必须处于完全激活状态才可以添加");
+            }
+
+            //给这个游戏对象添加一个协程拥有者
+            if (!owner.TryGetComponent(out HandleOwner handleOwner))
+            {
+                handleOwner = owner.AddComponent<HandleOwner>();
+            }
+
+            //添加一个更新处理器到这个拥有者中
+            RepeatCallHandle handle = AddRepeatCall(interval, function);
+            handleOwner.AddHandle(handle);
+            return handle;
+        }
+
+
+        //Remove
+        internal static void RemoveUpdate(UpdateFunction function)
+        {
+            // Marked immediately so the function stops running this frame; it leaves the list on
+            // the next pass.
+            function.functionState = FunctionState.WaitForRemove;
+            functionUpdater.waitRemoveUpdateFunctionList.Add(function);
+        }
+
+        internal static void RemoveLateUpdate(LateUpdateFunction function)
+        {
+            function.functionState = FunctionState.WaitForRemove;
+            functionUpdater.waitRemoveLateUpdateFunctionList.Add(function);
+        }
+
+        internal static void RemoveDelayCall(DelayCallFunction function)
+        {
+            function.functionState = FunctionState.WaitForRemove;
+            functionUpdater.waitRemoveDelayCallFunctionList.Add(function);
+        }
+
+        internal static void RemoveRepeatCall(RepeatCallFunction function)
+        {
+            function.functionState = FunctionState.WaitForRemove;
+            functionUpdater.waitRemoveRepeatCallFunctionList.Add(function);
         }
     }
 }
