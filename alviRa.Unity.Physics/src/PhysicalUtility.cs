@@ -54,8 +54,8 @@ namespace alviRa.Unity.Physics
         public static Vector3 CalculateVelocity(Vector3 start, Vector3 end, float duration, Vector3 gravity)
         {
             var velocity = (end - start) / duration;
-            float distance = duration * 0.5f;
-            velocity -= new Vector3(gravity.x * distance, gravity.y * distance, gravity.z * distance);
+            float halfDuration = duration * 0.5f;
+            velocity -= new Vector3(gravity.x * halfDuration, gravity.y * halfDuration, gravity.z * halfDuration);
             return velocity;
         }
     }
