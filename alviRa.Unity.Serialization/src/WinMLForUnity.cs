@@ -164,15 +164,15 @@ namespace alviRa.Unity.Serialization
             // holds the last keyframe.
             while (SplitOnceReuse(remainingText, '|', out var data, ref remainingText))
             {
-                AdKeyframe(data);
+                AddKeyframe(data);
             }
             // The final keyframe has no trailing '|', so the loop never reads it and it must be
             // added here.
-            AdKeyframe(remainingText);
+            AddKeyframe(remainingText);
 
             return animationCurve;
 
-            void AdKeyframe(ReadOnlySpan<char> data)
+            void AddKeyframe(ReadOnlySpan<char> data)
             {
                 SplitOnce(data, ',', out var timeText, out data);
                 SplitOnce(data, ',', out var valueText, out data);
@@ -199,44 +199,44 @@ namespace alviRa.Unity.Serialization
         #endregion
 
         /// <summary>
-        /// Unlike SplitOnce, on failure this leaves 'two' untouched, so the caller keeps the
+        /// Unlike SplitOnce, on failure this leaves 'after' untouched, so the caller keeps the
         /// unsplit rest for its last step.
         /// </summary>
-        private static bool SplitOnceReuse(ReadOnlySpan<char> textSpan, char separator, out ReadOnlySpan<char> one, ref ReadOnlySpan<char> two)
+        private static bool SplitOnceReuse(ReadOnlySpan<char> textSpan, char separator, out ReadOnlySpan<char> before, ref ReadOnlySpan<char> after)
         {
             for (int i = 0; i < textSpan.Length; i++)
             {
                 if (textSpan[i] == separator)
                 {
-                    one = textSpan[..i];
-                    two = textSpan[(i + 1)..];
+                    before = textSpan[..i];
+                    after = textSpan[(i + 1)..];
                     
                     return true;
                 }
             }
 
-            one = default;
+            before = default;
             return false;
         }
         
         /// <summary>
-        /// On success 'one' is the text before the first separator and 'two' is the text after it.
+        /// On success 'before' is the text before the first separator and 'after' is the text after it.
         /// With no separator, both are empty.
         /// </summary>
-        private static bool SplitOnce(ReadOnlySpan<char> textSpan, char separator, out ReadOnlySpan<char> one, out ReadOnlySpan<char> two)
+        private static bool SplitOnce(ReadOnlySpan<char> textSpan, char separator, out ReadOnlySpan<char> before, out ReadOnlySpan<char> after)
         {
             for (int i = 0; i < textSpan.Length; i++)
             {
                 if (textSpan[i] == separator)
                 {
-                    one = textSpan[..i];
-                    two = textSpan[(i + 1)..];
+                    before = textSpan[..i];
+                    after = textSpan[(i + 1)..];
                     
                     return true;
                 }
             }
 
-            one = two = default;
+            before = after = default;
             return false;
         }
     }
