@@ -121,8 +121,8 @@ namespace alviRa.winML{
                 return longData.value;
             }
 
-            if (winMLData is IImplicitConversionToLong sourceIntData){
-                return sourceIntData.longValue;
+            if (winMLData is IImplicitConversionToLong convertibleData){
+                return convertibleData.longValue;
             }
             
             throw new WinMLDataTypeException(
@@ -150,8 +150,8 @@ namespace alviRa.winML{
                 return floatData.value;
             }
 
-            if (winMLData is IImplicitConversionToFloat sourceIntData){
-                return sourceIntData.floatValue;
+            if (winMLData is IImplicitConversionToFloat convertibleData){
+                return convertibleData.floatValue;
             }
             
             throw new WinMLDataTypeException(
@@ -167,8 +167,8 @@ namespace alviRa.winML{
                 return doubleData.value;
             }
 
-            if (winMLData is IImplicitConversionToDouble sourceIntData){
-                return sourceIntData.doubleValue;
+            if (winMLData is IImplicitConversionToDouble convertibleData){
+                return convertibleData.doubleValue;
             }
             
             throw new WinMLDataTypeException(
@@ -437,10 +437,10 @@ namespace alviRa.winML{
                             if ((value as INullable).isNull){
                                 fieldInfo.SetValue(obj, null);
                             } else{
-                                object t = fieldInfo.GetValue(obj);
-                                if (t != null){
+                                object existingValue = fieldInfo.GetValue(obj);
+                                if (existingValue != null){
                                     // 若引用不为空, 优化引用实例填充操作
-                                    FastFillReferenceObject(value, t);
+                                    FastFillReferenceObject(value, existingValue);
                                 } else{
                                     fieldInfo.SetValue(obj, Analyze(value, fieldInfo.FieldType));
                                 }
@@ -458,10 +458,10 @@ namespace alviRa.winML{
                                 if ((value as INullable).isNull){
                                     propertyInfo.SetValue(obj, null);
                                 } else{
-                                    object t = propertyInfo.GetValue(obj);
-                                    if (t != null){
+                                    object existingValue = propertyInfo.GetValue(obj);
+                                    if (existingValue != null){
                                         // 若引用不为空, 优化引用实例填充操作
-                                        FastFillReferenceObject(value, t);
+                                        FastFillReferenceObject(value, existingValue);
                                     } else{
                                         propertyInfo.SetValue(obj, Analyze(value, propertyInfo.PropertyType));
                                     }
@@ -542,12 +542,12 @@ namespace alviRa.winML{
                     return AnalyzeObject(objectData, TypeCache.objectType);
                 case DataType.List:
                     var listData = winMLData as ListData;
-                    var t = listData.qualifiedName == string.Empty ? TypeCache.listOpenType : FindType(listData.qualifiedName);
-                    return CreateList(listData, MakeGenericType(t,listData));
+                    var listTypeDefinition = listData.qualifiedName == string.Empty ? TypeCache.listOpenType : FindType(listData.qualifiedName);
+                    return CreateList(listData, MakeGenericType(listTypeDefinition,listData));
                 case DataType.Dictionary:
                     var dictionaryData = winMLData as DictionaryData;
-                    var t1 = dictionaryData.qualifiedName == string.Empty ? TypeCache.dictionaryOpenType : FindType(dictionaryData.qualifiedName);
-                    return CreateDictionary(dictionaryData, MakeGenericType(t1,dictionaryData));
+                    var dictionaryTypeDefinition = dictionaryData.qualifiedName == string.Empty ? TypeCache.dictionaryOpenType : FindType(dictionaryData.qualifiedName);
+                    return CreateDictionary(dictionaryData, MakeGenericType(dictionaryTypeDefinition,dictionaryData));
             }
             
             // 其它解析类型
