@@ -347,7 +347,6 @@ namespace alviRa.winML{
         /// <returns></returns>
         private Type MakeGenericType(Type openType,IGeneric generic){
             if (generic.isGenericType){
-                var genericTypeDefinition = openType;
                 var typeArguments = new Type[generic.genericArgumentCount];
                 
                 int i = 0;
@@ -355,7 +354,7 @@ namespace alviRa.winML{
                     typeArguments[i] = MakeGenericType(FindType(genericArgument.qualifiedName),genericArgument);
                     ++i;
                 }
-                return genericTypeDefinition.MakeGenericType(typeArguments);
+                return openType.MakeGenericType(typeArguments);
             }
             return openType;
         }
