@@ -316,9 +316,9 @@ namespace alviRa.winML{
                 stringBuilder.Append(propertyInfo.Name);
                 stringBuilder.Append('=');
 
-                var fieldValue = propertyInfo.GetValue(obj);
+                var propertyValue = propertyInfo.GetValue(obj);
                                     
-                RecursiveAnalyze(fieldValue, fieldValue == null ? memberType : fieldValue.GetType());
+                RecursiveAnalyze(propertyValue, propertyValue == null ? memberType : propertyValue.GetType());
                 stringBuilder.Append(',');
             }
 
