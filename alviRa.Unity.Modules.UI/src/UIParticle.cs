@@ -141,8 +141,8 @@ namespace alviRa.Unity.Modules.UI
                 case ParticleSystemSimulationSpace.Local:
                     // Local space is divided by the root canvas scale, e.g. a scale of 0.01 gives
                     // a factor of 100.
-                    float largeKeys = 1f / canvas.rootCanvas.transform.localScale.x;
-                    return particleSystem.transform.localToWorldMatrix * Matrix4x4.Scale(new Vector3(largeKeys, largeKeys, largeKeys));
+                    float inverseCanvasScale = 1f / canvas.rootCanvas.transform.localScale.x;
+                    return particleSystem.transform.localToWorldMatrix * Matrix4x4.Scale(new Vector3(inverseCanvasScale, inverseCanvasScale, inverseCanvasScale));
                 case ParticleSystemSimulationSpace.World:
                     return Matrix4x4.identity;
                 case ParticleSystemSimulationSpace.Custom:
