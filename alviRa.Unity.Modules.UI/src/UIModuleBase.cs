@@ -135,14 +135,14 @@ namespace alviRa.Unity.Modules.UI
         {
             // Only the canvas raycaster is queried, so world objects and other canvases are not
             // counted.
-            var e = new PointerEventData(global::UnityEngine.EventSystems.EventSystem.current);
-            e.position = screenPoint;
-            graphicRaycaster.Raycast(e, resultAppendList);
-            var r = resultAppendList.Count != 0;
+            var eventData = new PointerEventData(global::UnityEngine.EventSystems.EventSystem.current);
+            eventData.position = screenPoint;
+            graphicRaycaster.Raycast(eventData, resultAppendList);
+            var overUI = resultAppendList.Count != 0;
             // The result list is shared between calls, so it is emptied before returning to keep
             // the next query from seeing stale hits.
             resultAppendList.Clear();
-            return r;
+            return overUI;
         }
 
         /// <summary>
