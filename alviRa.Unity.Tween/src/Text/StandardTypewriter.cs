@@ -191,12 +191,12 @@ namespace alviRa.Unity.Tween.Text
           int j = charInfo.vertexIndex;
           // Reveals use the stored color's alpha, so a half-transparent start color gives
           // half-transparent characters.
-          byte a = (byte)(initialColor.Value.a * 255);
+          byte alpha = (byte)(initialColor.Value.a * 255);
 
-          colors[j + 0].a = a;
-          colors[j + 1].a = a;
-          colors[j + 2].a = a;
-          colors[j + 3].a = a;
+          colors[j + 0].a = alpha;
+          colors[j + 1].a = alpha;
+          colors[j + 2].a = alpha;
+          colors[j + 3].a = alpha;
         }
 
         textMeshProUGUI.UpdateVertexData(TMP_VertexDataUpdateFlags.Colors32);
