@@ -54,11 +54,11 @@ namespace alviRa.Unity.ResourceManagement
 
                             var asyncOperationForAsset = Addressables.LoadAssetAsync<Object>(path);
 
-                            var usset = await asyncOperationForAsset.Task;
+                            var asset = await asyncOperationForAsset.Task;
 
                             // UnityEngine.Object's bool operator treats a null or destroyed result as
                             // false, so a bad address is logged and skipped rather than stored.
-                            if(!usset)
+                            if(!asset)
                             {
 
                                 Debug.LogWarning("Resource.LoadResourceManifest: 无效的资产路径 " + path);
@@ -67,7 +67,7 @@ namespace alviRa.Unity.ResourceManagement
 
                             }
 
-                            assetDictionary.Add(path, new AssetReference(usset));
+                            assetDictionary.Add(path, new AssetReference(asset));
 
                             break;
 
