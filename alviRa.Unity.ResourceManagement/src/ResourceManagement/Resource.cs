@@ -193,9 +193,7 @@ namespace alviRa.Unity.ResourceManagement
 
             // The loaded asset stays loaded while only the clone is returned, so this handle is
             // never released here.
-            var cloned = GameObject.Instantiate(await asyncOperation.Task);
-
-            return cloned;
+            return GameObject.Instantiate(await asyncOperation.Task);
 
         }
 
@@ -229,9 +227,7 @@ namespace alviRa.Unity.ResourceManagement
 
             var asyncOperation = Addressables.LoadAssetAsync<GameObject>(path);
 
-            var original = await asyncOperation.Task;
-
-            return original;
+            return await asyncOperation.Task;
 
         }
 
