@@ -54,11 +54,11 @@ namespace alviRa.Unity.ResourceManagement
 
                             var asyncOperationForAsset = Addressables.LoadAssetAsync<Object>(path);
 
-                            var usset = await asyncOperationForAsset.Task;
+                            var asset = await asyncOperationForAsset.Task;
 
                             // UnityEngine.Object's bool operator treats a null or destroyed result as
                             // false, so a bad address is logged and skipped rather than stored.
-                            if(!usset)
+                            if(!asset)
                             {
 
                                 Debug.LogWarning("Resource.LoadResourceManifest: 无效的资产路径 " + path);
@@ -67,7 +67,7 @@ namespace alviRa.Unity.ResourceManagement
 
                             }
 
-                            assetDictionary.Add(path, new AssetReference(usset));
+                            assetDictionary.Add(path, new AssetReference(asset));
 
                             break;
 
@@ -193,9 +193,7 @@ namespace alviRa.Unity.ResourceManagement
 
             // The loaded asset stays loaded while only the clone is returned, so this handle is
             // never released here.
-            var cloned = GameObject.Instantiate(await asyncOperation.Task);
-
-            return cloned;
+            return GameObject.Instantiate(await asyncOperation.Task);
 
         }
 
@@ -229,9 +227,7 @@ namespace alviRa.Unity.ResourceManagement
 
             var asyncOperation = Addressables.LoadAssetAsync<GameObject>(path);
 
-            var original = await asyncOperation.Task;
-
-            return original;
+            return await asyncOperation.Task;
 
         }
 
