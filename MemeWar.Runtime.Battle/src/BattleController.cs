@@ -150,9 +150,7 @@ namespace MemeWar.Runtime.Battle
             // without a jump.
             camera.position = camera.position.SetY(12);
 
-            StandardMusic music = AudioModule.music;
-            var clip = await ResourcesModule.music.Load(battleCommonConfig.music);
-            music.PlayWithFadein(clip, 1);
+            AudioModule.music.PlayWithFadein(await ResourcesModule.music.Load(battleCommonConfig.music), 1);
 
             await UIModule.OpenPanel<LogoUI>();
             await GameSystem.ExitCurtain(1);
@@ -167,9 +165,7 @@ namespace MemeWar.Runtime.Battle
 
             await battleUI.Show();
 
-            music = AudioModule.music;
-            clip = await ResourcesModule.music.Load(battleCommonConfig.battleMusic);
-            music.PlayWithFadein(clip, 1, 1);
+            AudioModule.music.PlayWithFadein(await ResourcesModule.music.Load(battleCommonConfig.battleMusic), 1, 1);
             AudioModule.sound.Play(ResourcesModule.sound.Get(battleCommonConfig.battleStartSFX));
             await battleUI.StartCountdown();
 
