@@ -213,8 +213,8 @@ namespace MemeWar.Runtime.Battle
 
             // Loaded after the card configs but before the manifest is loaded, because the shared
             // sound, music and effect names come from this config.
-            var configText2 = await Resource.LoadAsset<TextAsset>("BattleCommonConfig");
-            battleCommonConfig = await deserializer.DeserializeAsync<BattleCommonConfig>(configText2.text);
+            var commonConfigText = await Resource.LoadAsset<TextAsset>("BattleCommonConfig");
+            battleCommonConfig = await deserializer.DeserializeAsync<BattleCommonConfig>(commonConfigText.text);
             resourceManifest.AddAssetEntry(ResourcesModule.music / battleCommonConfig.music);
             resourceManifest.AddAssetEntry(ResourcesModule.music / battleCommonConfig.battleMusic);
             resourceManifest.AddAssetEntry(ResourcesModule.sound / battleCommonConfig.roleCreatedSound);
