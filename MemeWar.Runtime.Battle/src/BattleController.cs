@@ -150,9 +150,7 @@ namespace MemeWar.Runtime.Battle
             // without a jump.
             camera.position = camera.position.SetY(12);
 
-            StandardMusic music = AudioModule.music;
-            var clip = await ResourcesModule.music.Load(battleCommonConfig.music);
-            music.PlayWithFadein(clip, 1);
+            AudioModule.music.PlayWithFadein(await ResourcesModule.music.Load(battleCommonConfig.music), 1);
 
             await UIModule.OpenPanel<LogoUI>();
             await GameSystem.ExitCurtain(1);
@@ -167,9 +165,7 @@ namespace MemeWar.Runtime.Battle
 
             await battleUI.Show();
 
-            music = AudioModule.music;
-            clip = await ResourcesModule.music.Load(battleCommonConfig.battleMusic);
-            music.PlayWithFadein(clip, 1, 1);
+            AudioModule.music.PlayWithFadein(await ResourcesModule.music.Load(battleCommonConfig.battleMusic), 1, 1);
             AudioModule.sound.Play(ResourcesModule.sound.Get(battleCommonConfig.battleStartSFX));
             await battleUI.StartCountdown();
 
@@ -217,8 +213,8 @@ namespace MemeWar.Runtime.Battle
 
             // Loaded after the card configs but before the manifest is loaded, because the shared
             // sound, music and effect names come from this config.
-            var configText2 = await Resource.LoadAsset<TextAsset>("BattleCommonConfig");
-            battleCommonConfig = await deserializer.DeserializeAsync<BattleCommonConfig>(configText2.text);
+            var commonConfigText = await Resource.LoadAsset<TextAsset>("BattleCommonConfig");
+            battleCommonConfig = await deserializer.DeserializeAsync<BattleCommonConfig>(commonConfigText.text);
             resourceManifest.AddAssetEntry(ResourcesModule.music / battleCommonConfig.music);
             resourceManifest.AddAssetEntry(ResourcesModule.music / battleCommonConfig.battleMusic);
             resourceManifest.AddAssetEntry(ResourcesModule.sound / battleCommonConfig.roleCreatedSound);
