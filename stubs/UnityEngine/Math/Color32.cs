@@ -18,8 +18,8 @@ namespace UnityEngine
 
         public static implicit operator Color(Color32 c) => new(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         // Each channel is clamped to [0, 1] and rounded to the nearest byte.
-        public static implicit operator Color32(Color c) => new(B(c.r), B(c.g), B(c.b), B(c.a));
-        static byte B(float f) => (byte)Mathf.Round(Mathf.Clamp01(f) * 255);
+        public static implicit operator Color32(Color c) => new(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        static byte ToByte(float f) => (byte)Mathf.Round(Mathf.Clamp01(f) * 255);
 
         public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
     }
