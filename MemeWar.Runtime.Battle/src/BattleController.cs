@@ -9,7 +9,6 @@ using MemeWar.Runtime.Modules.Input;
 using alviRa.Unity.ResourceManagement;
 using alviRa.Unity;
 using alviRa.Unity.Tween;
-using alviRa.Unity.Modules.Audio;
 using MemeWar.Runtime.Modules.Audio;
 using MemeWar.Runtime.Modules.Resources;
 
