@@ -120,16 +120,6 @@ namespace UnityEngine
         }
         public void SetVertices(List<Vector3> inVertices) => vertices = new List<Vector3>(inVertices);
     }
-
-    public sealed partial class RequireComponent
-    {
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
-        }
-    }
 }
 
 namespace UnityEngine.Rendering

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.EventSystems
 {
-    public partial class StandaloneInputModule
+    public partial class StandaloneInputModule : BaseInputModule
     {
         internal override void Process()
         {

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
-    public partial class UIBehaviour
+    public partial class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
@@ -16,7 +16,7 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
     }
 
-    public partial class EventSystem
+    public partial class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; private set; }
 
@@ -49,7 +49,7 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public partial class BaseInputModule
+    public partial class BaseInputModule : UIBehaviour
     {
         private const float dragThreshold = 10f;
         [NonSerialized] private PointerEventData pointer;
