@@ -47,7 +47,7 @@ namespace alviRa.Unity.Tween
         {
             // Only the world y coordinate is animated, on real time. The other coordinates come
             // from the position read when the coroutine first runs.
-            return new Tweener(CoroutineStarter.Start(DoMoveAnchorYProcess(self, self.position.y, end, duration,
+            return new Tweener(CoroutineStarter.Start(DoMoveYProcess(self, self.position.y, end, duration,
                 false, curveType)));
         }
 
@@ -72,7 +72,7 @@ namespace alviRa.Unity.Tween
 
         #region Internal
 
-        internal static IEnumerator DoMoveAnchorYProcess(Transform transform, float start, float end, float duration,
+        internal static IEnumerator DoMoveYProcess(Transform transform, float start, float end, float duration,
             bool timeScale, CurveType curveType)
         {
             if (!transform)
